@@ -1,0 +1,68 @@
+using System;
+using System.Globalization;
+using System.Threading;
+using System.Windows;
+using CrashHandler;
+
+namespace eSprawozdania
+{
+    /// <summary>
+    /// Interaction logic for App.xaml
+    /// </summary>
+    /// 
+    public partial class App : Application
+    {
+        public App()
+        {
+            WebServiceConfig.RegisterDefault(
+                "https://crashreports.vendor.example/crashes/report",
+                "<CRASH_REPORTS_APP_ID>",
+                "GaldeVo",
+                AppConfig.version + (AppConfig.Client.IsDemo ? " (Demo)" : ""), 
+                "GaldeVo e-Sprawozdania");
+        }
+        MainWindow mainView;
+
+        private static void MyHandler(object sender, UnhandledExceptionEventArgs args)
+        {
+            Exception e = (Exception)args.ExceptionObject;
+            CrashReport crashReport = new CrashReport("Błąd", e);
+            crashReport.ShowDialog();
+
+        }
+
+        protected override void OnStartup(StartupEventArgs e)
+        {
+            base.OnStartup(e);
+
+            // converting the numbers to strings using "pl" culture
+            System.Globalization.CultureInfo currentCulture = System.Globalization.CultureInfo.CurrentUICulture;
+            try { currentCulture = new System.Globalization.CultureInfo("pl-PL"); }
+            catch { }
+
+            try
+            {
+                MainWindow mainWindow = new MainWindow();
+                mainWindow.Show();
+                mainWindow.DataContext = new MainWindow();
+            }
+            catch (System.Exception)
+            {
+            }
+
+            Thread.CurrentThread.CurrentCulture = currentCulture;
+            Thread.CurrentThread.CurrentUICulture = currentCulture;
+        }
+
+        protected override void OnExit(ExitEventArgs e)
+        {
+            try
+            {
+                mainView.Close();
+            }
+            catch { }
+            base.OnExit(e);
+        }
+
+    }
+}

@@ -1,0 +1,6 @@
+namespace eSprawozdania.Models
+{
+    internal class BankWZlotychModel
+    {
+    }
+}

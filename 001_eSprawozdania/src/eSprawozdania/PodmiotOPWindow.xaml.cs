@@ -1,0 +1,64 @@
+using System.Windows;
+using System.Windows.Controls;
+using JPK.Helpers;
+using JPK.Models;
+
+namespace eSprawozdania
+{
+    public partial class PodmiotOPWindow : Window
+    {
+        internal ReportModel model;
+
+        private void PrepareDemo()
+        {
+            Title += " (Demo)";
+        }
+
+        void PrepareFullVersion()
+        {
+        }
+
+        void SetLanguage()
+        {
+        }
+
+        public PodmiotOPWindow(string nip)
+        {
+            InitializeComponent();
+
+            SetLanguage();
+
+            // Wersja
+            Title += " " + AppConfig.version;
+
+            if (AppConfig.Client.IsDemo)
+            {
+                PrepareDemo();
+            }
+            else
+            {
+                PrepareFullVersion();
+            }
+
+            // Pobierz dane klienta
+            ReportsList raportShort = new ReportsList();
+            model = raportShort.GetData(nip);
+            this.DataContext = model;
+        }
+
+        // Zapisz
+        private void zapisz_button_Click(object sender, RoutedEventArgs e)
+        {
+            ReportsList rs = new ReportsList();
+            rs.SaveData(model);
+
+            this.Close();
+        }
+
+        // Anuluj
+        private void anuluj_button_Click(object sender, RoutedEventArgs e)
+        {
+            this.Close();
+        }
+    }
+}

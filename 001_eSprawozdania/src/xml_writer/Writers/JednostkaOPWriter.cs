@@ -1,0 +1,120 @@
+using System.IO;
+using System.Xml;
+using OfficeOpenXml;
+using eSprawozdania;
+using eSprawozdania.TypeConverter;
+using JPK.Helpers;
+
+namespace eSprawozdania.Xml.Writers
+{
+  public partial class JednostkaOPWriter : Writer
+  {
+    public void getRozliczenieRoznicy(XmlWriter writer, ref bool bladDanych, string nazwaArkusza)
+    {
+      bool mistakeOccured = false;
+      var proportions = getWorkSheet(excelWorkBook,8,nazwaArkusza);
+      proportions.Protection.IsProtected = false;
+      var lastRow = getLastRowId(proportions);
+      object[,] proportionsData = proportions.GetRange("A2:H" + lastRow) as object[,]; //Dane zakładki "Rozliczenie różnicy" z arkusza EXCEL
+      object [,] errorData = new object [proportionsData.GetLength(0)-1,1];
+      writer.WriteStartElement(proportionsData[0,2].ToString());
+      for (int i = 1; i < proportionsData.GetLength(0); i++)
+      {
+        if (proportionsData[i,3]?.ToString() == "dtsf:TKwotaOkres")
+        {
+          writer.WriteStartElement(proportionsData[i,2].ToString(),DefinicjeTypySprawozdaniaFinansowe);  
+          writer.WriteElementString("RB", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(proportionsData[i,6],"Rok bieżący",true,jednostkaSprawozdania, ref errorMessage));
+          writer.WriteElementString("RP", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(proportionsData[i,7],false,jednostkaSprawozdania, ref errorMessage),true);
+          writer.WriteEndElement();
+          setError(proportions, errorData, i, ref errorMessage, ref mistakeOccured);
+        }
+        else if(proportionsData[i,3]?.ToString() == "dtsf:TPozycjaInformacjiDodatkowej" ||
+          proportionsData[i,3]?.ToString() == "dtsf:TPozycjaInformacjiDodatkowej2")
+        {
+          writer.WriteStartElement(proportionsData[i,2].ToString(),DefinicjeTypySprawozdaniaFinansowe);
+          writer.WriteStartElement("Kwota",DefinicjeTypySprawozdaniaFinansowe);
+          writer.WriteStartElement("RB",DefinicjeTypySprawozdaniaFinansowe);
+          rozlRoznKwoty(writer, proportions, proportionsData, errorData, "RB",i,6, ref mistakeOccured);
+          writer.WriteEndElement();
+          if (wystepujaWartosci(proportionsData, i, 7))
+          {
+            writer.WriteStartElement("RP",DefinicjeTypySprawozdaniaFinansowe);
+            rozlRoznKwoty(writer, proportions, proportionsData, errorData, "RP",i ,7, ref mistakeOccured);
+            writer.WriteEndElement();
+          }
+          writer.WriteEndElement();
+          writer.WriteEndElement();
+          i += 2;
+        }
+      }
+      writer.WriteEndElement();
+      proportions.SetRangeValue("I3:I" + lastRow, errorData);
+      proportions.RangeWrape("I3:I" + lastRow, false);
+      CloseWorkSheet(proportions); 
+      if (mistakeOccured) bladDanych = true;
+    
+      worksheetError(mistakeOccured, nazwaArkusza,ref globalErrorMessage);
+    }
+    
+    private void rozlRoznKwoty(XmlWriter writer, ExcelWorksheet excelWorkSheet, object[,] data, object[,] data2, string rok, int row, int col, ref bool bladDanych)
+    {
+      var error = "";
+      if(rok == "RB")
+      {
+        error = "Rok bieżący (Wartość łączna)";
+      }
+      else
+      {
+        error = "Rok poprzedni (Wartość łączna)";
+      }
+      writer.WriteElementString("KwotaA", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(data[row, col], error, true,jednostkaSprawozdania, ref errorMessage));
+      setError(excelWorkSheet,data2,row ,ref errorMessage, ref bladDanych);
+      writer.WriteElementString("KwotaB", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(data[row + 1, col], false,jednostkaSprawozdania, ref errorMessage),true);
+      setError(excelWorkSheet,data2,row+1 ,ref errorMessage, ref bladDanych);
+      writer.WriteElementString("KwotaC", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(data[row + 2, col], false,jednostkaSprawozdania, ref errorMessage),true);
+      setError(excelWorkSheet,data2,row+2 ,ref errorMessage, ref bladDanych);
+    }
+
+    private void setError(ExcelWorksheet excelWorkSheet,object[,] data2, int i, ref string errorMessage, ref bool bladDanych)
+    {
+      SetErrorColumn(excelWorkSheet,data2,i,errorMessage);
+      if (errorMessage != "") bladDanych = true;
+      errorMessage = "";
+    }
+
+    private bool wystepujaWartosci(object[,] data, int i, int j)
+    {
+      var wystepuje = false;
+      for(var k = i; k < (i+3); k++)
+      {
+        if(data[k,j] != null)
+        {
+          wystepuje = true;
+        }
+      }
+      if(wystepuje)
+      {
+        return true;
+      }
+      return false;
+    }
+
+    private void saveErrorMessage(string filePath, string error)
+    {
+      ExcelPackage excelPackage = new ExcelPackage(new FileInfo(filePath));
+      ExcelWorkbook wb = excelPackage.Workbook;
+      var eh = new ExcelHelper();
+      ExcelWorksheet ws;
+      ws = eh.getWorkSheet(wb, 1, "Wprowadzenie");
+      ws.Protection.IsProtected = false;
+      ws.Cells[18, 5].Value = error;
+      ws.Cells[18, 5].Style.WrapText = true;
+      foreach (ExcelWorksheet worksheet in wb.Worksheets)
+      { 
+        CloseWorkSheet(worksheet);
+      }
+      excelPackage.Save();
+    }
+
+  }
+}
