@@ -113,7 +113,7 @@ namespace JPK.Helpers
                 string tresc = excelWorkSheet.GetRange(String.Format("{0}{1}", errorColumn, i));
                 if (tresc != null)
                 {
-                    excelWorkSheet.SetRangeValue(String.Format("{0}{1}", errorColumn, i), null);
+                    excelWorkSheet.SetRangeValue(String.Format("{0}{1}", errorColumn, i), (string)null);
                 }
             }
         }

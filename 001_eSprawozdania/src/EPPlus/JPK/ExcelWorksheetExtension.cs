@@ -5,7 +5,7 @@ namespace JPK.Helpers
 {
     public static class ExcelWorksheetExtension
     {
-        public static object GetRange(this ExcelWorksheet worksheet, string cell)
+        public static dynamic GetRange(this ExcelWorksheet worksheet, string cell)
         {
             return worksheet.Cells[cell].Value;
         }

@@ -1,10 +1,8 @@
-using eSprawozdania.NET3;
 using eSprawozdania.TypeConverter;
 using JPK.Helpers;
 using System;
 using System.Windows;
 using System.Xml;
-using eSprawozdania.Helper;
 using OfficeOpenXml;
 using System.Windows.Controls;
 

@@ -4,7 +4,6 @@ using JPK.Helpers;
 using OfficeOpenXml;
 using eSprawozdania.TypeConverter;
 
-using JPK.Commons;
 
 namespace eSprawozdania.Xml.Writers
 {

@@ -6,7 +6,7 @@ using System.Xml;
 
 namespace eSprawozdania.Xml.Writers
 {
-    public class JednostkaInnaWriter : Writer
+    public partial class JednostkaInnaWriter : Writer
     {
         public void getWprowadzenie(XmlWriter writer)
         {

@@ -94,7 +94,7 @@ namespace eSprawozdania.TypeConverter
             }
         }
 
-        public static string ToString(object value, string filedName, bool required, string unit, ref string errorMessage)
+        public static string ToString(this object value, string filedName, bool required, string unit, ref string errorMessage)
         {
             if (value == null)
             {
@@ -126,7 +126,7 @@ namespace eSprawozdania.TypeConverter
             }
         }
 
-        public static string ToString(object value, bool required, string unit, ref string errorMessage)
+        public static string ToString(this object value, bool required, string unit, ref string errorMessage)
         {
             if (value == null)
             {

@@ -2,7 +2,7 @@ namespace eSprawozdania.TypeConverter
 {
     public static class JpkString
     {
-        public static string ToString(object value, string filedName, bool required, ref string errorMessage)
+        public static string ToString(this object value, string filedName, bool required, ref string errorMessage)
         {
             if ((value == null) || (value.ToString() == ""))
             {
@@ -15,7 +15,7 @@ namespace eSprawozdania.TypeConverter
             return value.ToString();
         }
 
-        public static string ToString(object value, bool required, ref string errorMessage)
+        public static string ToString(this object value, bool required, ref string errorMessage)
         {
             if ((value == null) || (value.ToString() == ""))
             {

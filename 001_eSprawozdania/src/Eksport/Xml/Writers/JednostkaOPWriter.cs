@@ -1,9 +1,6 @@
 using eSprawozdania;
-using eSprawozdania.Excel;
 using eSprawozdania.TypeConverter;
 using eSprawozdania.Xml;
-using eSprawozdania.Xml.Validator;
-using JPK.Enums;
 using JPK.Helpers;
 using OfficeOpenXml;
 using System;

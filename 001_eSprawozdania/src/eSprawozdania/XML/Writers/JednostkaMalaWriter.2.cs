@@ -8,7 +8,7 @@ using OfficeOpenXml;
 
 namespace eSprawozdania.Xml.Writers
 {
-    public class JednostkaMalaWriter : Writer
+    public partial class JednostkaMalaWriter : Writer
     {
         public void getWprowadzenieZal1(XmlWriter writer, ExcelWorksheet excelWorkSheet)
         {

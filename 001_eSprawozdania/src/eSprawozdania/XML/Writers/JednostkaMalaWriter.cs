@@ -4,7 +4,7 @@ using OfficeOpenXml;
 
 namespace eSprawozdania.Xml.Writers
 {
-    public class JednostkaMalaWriter : Writer
+    public partial class JednostkaMalaWriter : Writer
     {
         private string tns, rootName, kodSprawozdania, kodSystemowy, schemaLocation, zgodnoscZalacznik;
         private const string

@@ -1,7 +1,6 @@
 #region
 
 using System.Xml;
-using eSprawozdania.Extensions;
 using eSprawozdania.TypeConverter;
 using JPK.Helpers;
 using OfficeOpenXml;

@@ -290,7 +290,7 @@ namespace eSprawozdania.Xml.Writers
         private void getZalaczniki(XmlWriter writer, ref bool bladDanych, string nazwaArkusza)
         {
             bool localBladDanych = false;
-            var excelWorkSheet = Writer.getWorkSheet(excelWorkBook, 7, nazwaArkusza);
+            var excelWorkSheet = getWorkSheet(excelWorkBook, 7, nazwaArkusza);
             excelWorkSheet.Protection.IsProtected = false;
             int firstRow = 4;
             clearErrors(excelWorkSheet, firstRow, "E");

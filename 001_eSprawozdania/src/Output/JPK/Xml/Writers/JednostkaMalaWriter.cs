@@ -2,17 +2,12 @@ using System;
 using OfficeOpenXml;
 using eSprawozdania.Xml.Validators;
 using System.Xml;
-using eSprawozdania.Writers;
 using System.Xml.Serialization;
 using eSprawozdania.Models;
 using JPK.Helpers;
 using System.Xml.Schema;
-using eSprawozdania.Extensions;
-using eSprawozdania.Xml.Readers;
 using eSprawozdania.TypeConverter;
-using PWGenerator;
 using System.Windows.Forms;
-using eSprawozdania.ValueTypes;
 
 namespace eSprawozdania.Xml.Writers
 {
