@@ -14,6 +14,7 @@ namespace eSprawozdania
     {
         public App()
         {
+            AppDomain.CurrentDomain.UnhandledException += MyHandler;
             WebServiceConfig.RegisterDefault(
                 "https://crashreports.vendor.example/crashes/report",
                 "<CRASH_REPORTS_APP_ID>",
