@@ -14,7 +14,7 @@ using Xunit;
 
 namespace eSprawozdania.Tests
 {
-    // HOME (the program's Personal folder) is a temporary folder set in test.runsettings.
+    // HOME (the program's Personal folder) is a new temporary folder for each run, set in the test project.
     internal static class ReportTestHelper
     {
         internal static string NewPath(string extension)
