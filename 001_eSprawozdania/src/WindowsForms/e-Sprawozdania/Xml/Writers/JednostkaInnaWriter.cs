@@ -245,7 +245,7 @@ namespace eSprawozdania.Xml.Writers
 
 		public void getDodInfo(XmlWriter writer, ref bool bladDanych)
         {
-			writer.WriteStartElement("DodatkoweInformacjeIObjasnieniaJednstkaInna");
+			writer.WriteStartElement("DodatkoweInformacjeIObjasnieniaJednostkaInna");
 			getZalaczniki(writer, ref bladDanych, "Dodat. informacje i objaśnienia");
 			getRozliczenieRoznicy(writer, ref bladDanych, "Rozliczenie różnicy"); 
 			writer.WriteEndElement();
