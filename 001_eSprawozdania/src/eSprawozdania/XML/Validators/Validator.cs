@@ -130,6 +130,7 @@ namespace eSprawozdania.Xml.Validators
             readerSettings_AddSchema("http://crd.gov.pl/xml/schematy/dziedzinowe/mf/2018/02/01/eD/KodyPKD/", JPK.Helpers.SchemaPath.KodyPKD);
             readerSettings_AddSchema("http://www.mf.gov.pl/schematy/SF/DefinicjeTypySprawozdaniaFinansowe/2018/07/09/JednostkaInnaStruktury", JPK.Helpers.SchemaPath.JednostkaInnaStruktury);
             readerSettings_AddSchema("http://www.mf.gov.pl/schematy/SF/DefinicjeTypySprawozdaniaFinansowe/2018/07/09/JednostkaMalaStruktury", JPK.Helpers.SchemaPath.JednostkaMalaStruktury);
+            readerSettings_AddSchema("http://www.mf.gov.pl/schematy/SF/DefinicjeTypySprawozdaniaFinansowe/2018/07/09/JednostkaOpStruktury", JPK.Helpers.SchemaPath.JednostkaOPStruktury);
             readerSettings_AddSchema("http://www.mf.gov.pl/schematy/SF/DefinicjeTypySprawozdaniaFinansowe/2018/07/09/ZakladUbezpieczenStruktury", JPK.Helpers.SchemaPath.ZakladUbezpieczenStruktury);
         }
 
