@@ -36,6 +36,11 @@ namespace eSprawozdania.Tests
             Kwoty(xlsx, "Aktywa", 3, 5);
             Kwoty(xlsx, "Pasywa", 3, 5);
             Kwoty(xlsx, "RZiS", 4, 6);
+            if (type == JpkType.JednostkaOPWTysiacach)
+            {
+                // TemplateCreator writes no entity data for JednostkaOPWTysiacach: the user types it in.
+                Fill(xlsx, "Wprowadzenie", "B8", "Fundacja Przykład", "B10", "1", "B12", "00-001", "B13", "Warszawa", "B14", "Warszawa", "B15", "Warszawa", "B16", "Warszawa", "B17", "mazowieckie", "B27", "0000123456");
+            }
             return xlsx;
         }
 
@@ -69,20 +74,12 @@ namespace eSprawozdania.Tests
         public void WritesReportFromNewTemplate(string unit, string kwota)
         {
             string xlsx = Wypelniony(unit == "zl" ? JpkType.JednostkaOP : JpkType.JednostkaOPWTysiacach);
-            if (unit == "tys")
-            {
-                // TemplateCreator writes no entity data for JednostkaOPWTysiacach: the user types it in.
-                Fill(xlsx, "Wprowadzenie", "B8", "Fundacja Przykład", "B10", "1", "B12", "00-001", "B13", "Warszawa", "B14", "Warszawa", "B15", "Warszawa", "B16", "Warszawa", "B17", "mazowieckie", "B27", "0000123456");
-            }
             string xml = Sporzadz(xlsx, unit);
             Assert.False(blad);
             Assert.Contains("<dtsf:NazwaFirmy>Fundacja Przykład</dtsf:NazwaFirmy>", xml);
             Assert.Contains("<dtsf:KRS>0000123456</dtsf:KRS>", xml);
             Assert.Equal(9, Regex.Matches(xml, "<dtsf:KwotaA>" + kwota + "</dtsf:KwotaA>").Count);
-            if (unit == "zl")
-            {
-                Assert.Equal("", Validate(new JednostkaOP(xlsx), writer.GetXmlPath()));
-            }
+            Assert.Equal("", Validate(unit == "zl" ? new JednostkaOP(xlsx) : (Validator)new JednostkaOPWTysiacach(xlsx), writer.GetXmlPath()));
         }
 
         [Fact]
@@ -110,6 +107,17 @@ namespace eSprawozdania.Tests
             Assert.True(blad);
             Assert.Equal("Pole Kwota (poprzedni rok) jest wymagane\n", Cell(xlsx, "Pasywa", "I4"));
             Assert.Contains("KwotaB", Validate(new JednostkaOP(xlsx), writer.GetXmlPath()));
+        }
+
+        [Fact]
+        public void ThousandsReportIsCheckedWithItsOwnSchema()
+        {
+            string xlsx = Wypelniony(JpkType.JednostkaOPWTysiacach);
+            Fill(xlsx, "Dodat. informacje i objaśnienia", "C4", null);
+            Sporzadz(xlsx, "tys");
+            Assert.True(blad);
+            Assert.Equal("Należy uzupełnić co najmniej jeden wiersz", Cell(xlsx, "Dodat. informacje i objaśnienia", "E4"));
+            Assert.Contains("InformacjaDodatkowa", Validate(new JednostkaOPWTysiacach(xlsx), writer.GetXmlPath()));
         }
 
         [Fact]

@@ -47,8 +47,10 @@ namespace eSprawozdania
                 mainWindow.Show();
                 mainWindow.DataContext = new MainWindow();
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
+                new CrashReport("Błąd", ex).ShowDialog();
+                Shutdown();
             }
 
             Thread.CurrentThread.CurrentCulture = currentCulture;

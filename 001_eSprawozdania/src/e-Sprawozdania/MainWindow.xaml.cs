@@ -171,7 +171,7 @@ namespace eSprawozdania
                     else if (formText.Contains("Zakład Ubezpieczeń"))
                         validator = new ZakladUbezpieczen(excelFilePath);
                     else if (formText.Contains("Jednostka OP (w Tys.)"))
-                        validator = new JednostkaOP(excelFilePath);
+                        validator = new JednostkaOPWTysiacach(excelFilePath);
                     else if (formText.Contains("Jednostka OP"))
                         validator = new JednostkaOP(excelFilePath);
                     else

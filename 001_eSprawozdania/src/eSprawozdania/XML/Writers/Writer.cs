@@ -32,7 +32,7 @@ namespace eSprawozdania.Xml.Writers
             bool wyswietl = true;
             try
             {
-                Write();
+                wyswietl = Write();
 
                 bool error = false;
                 if (validateXml)
