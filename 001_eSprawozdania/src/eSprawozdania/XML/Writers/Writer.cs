@@ -85,11 +85,11 @@ namespace eSprawozdania.Xml.Writers
             }
         }
 
-        protected void SetErrorColumn(ExcelWorksheet excelWorkSheet, object[,] data2, int i, string errorMessage)
+        protected void SetErrorColumn(ExcelWorksheet excelWorkSheet, object[,] errorTable, int i, string errorMessage)
         {
             if (errorMessage != "")
             {
-                data2[i - 1, 0] += errorMessage;
+                errorTable[i - 1, 0] += errorMessage;
             }
         }
 
@@ -103,18 +103,18 @@ namespace eSprawozdania.Xml.Writers
 
         protected bool czyArkuszWypelnIgnorZera(ExcelWorksheet excelWorkSheet, int firstRowId, string kolumna1, string kolumna2)
         {
-            var rangaPustyWiersz = getLastNonEmptyRowId(excelWorkSheet, kolumna1, kolumna2);
-            if (rangaPustyWiersz < firstRowId) return false;
-            var rangaNiePustyIZerowyWiersz = getLastNonZeroRowId(excelWorkSheet, kolumna1);
-            if (rangaNiePustyIZerowyWiersz < firstRowId) return false;
+            var ostatniNiepustyWiersz = getLastNonEmptyRowId(excelWorkSheet, kolumna1, kolumna2);
+            if (ostatniNiepustyWiersz < firstRowId) return false;
+            var ostatniNiezerowyWiersz = getLastNonZeroRowId(excelWorkSheet, kolumna1);
+            if (ostatniNiezerowyWiersz < firstRowId) return false;
 
             return true;
         }
 
         protected bool czyArkuszWypelniony(ExcelWorksheet excelWorkSheet, int firstRowId, string kolumna1, string kolumna2)
         {
-            var ranga = getLastNonEmptyRowId(excelWorkSheet, kolumna1, kolumna2);
-            if (ranga < firstRowId) return false;
+            var ostatniNiepustyWiersz = getLastNonEmptyRowId(excelWorkSheet, kolumna1, kolumna2);
+            if (ostatniNiepustyWiersz < firstRowId) return false;
             return true;
         }
     }
