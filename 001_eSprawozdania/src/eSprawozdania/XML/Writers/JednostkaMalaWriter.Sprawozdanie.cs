@@ -180,10 +180,10 @@ namespace eSprawozdania.Xml.Writers
                     else
                     {
                         writer.WriteStartElement(data[i, 2].ToString(), przestrzenNazw);
-                        writer.WriteElementString("KwotaA", DefinicjeTypySprawozdaniaFinansowe, ((object)data[i, 5]).ToString("Kwota (bieżący rok)", true, jednostkaSprawozdania, ref errorMessage));
-                        writer.WriteElementString("KwotaB", DefinicjeTypySprawozdaniaFinansowe, ((object)data[i, 6]).ToString("Kwota (poprzedni rok)", true, jednostkaSprawozdania, ref errorMessage));
+                        writer.WriteElementString("KwotaA", DefinicjeTypySprawozdaniaFinansowe, data[i, 5].ToString("Kwota (bieżący rok)", true, jednostkaSprawozdania, ref errorMessage));
+                        writer.WriteElementString("KwotaB", DefinicjeTypySprawozdaniaFinansowe, data[i, 6].ToString("Kwota (poprzedni rok)", true, jednostkaSprawozdania, ref errorMessage));
 
-                        writer.WriteElementString("KwotaB1", DefinicjeTypySprawozdaniaFinansowe, ((object)data[i, 7]).ToString(false, jednostkaSprawozdania, ref errorMessage), true);
+                        writer.WriteElementString("KwotaB1", DefinicjeTypySprawozdaniaFinansowe, data[i, 7].ToString(false, jednostkaSprawozdania, ref errorMessage), true);
                     }
 
 
@@ -193,10 +193,10 @@ namespace eSprawozdania.Xml.Writers
                 {
                     writer.WriteStartElement(data[i, 2].ToString(), przestrzenNazw);
 
-                    writer.WriteElementString("KwotaA", DefinicjeTypySprawozdaniaFinansowe, ((object)data[i, 5]).ToString("Kwota (bieżący rok)", true, jednostkaSprawozdania, ref errorMessage));
-                    writer.WriteElementString("KwotaB", DefinicjeTypySprawozdaniaFinansowe, ((object)data[i, 6]).ToString("Kwota (poprzedni rok)", true, jednostkaSprawozdania, ref errorMessage));
+                    writer.WriteElementString("KwotaA", DefinicjeTypySprawozdaniaFinansowe, data[i, 5].ToString("Kwota (bieżący rok)", true, jednostkaSprawozdania, ref errorMessage));
+                    writer.WriteElementString("KwotaB", DefinicjeTypySprawozdaniaFinansowe, data[i, 6].ToString("Kwota (poprzedni rok)", true, jednostkaSprawozdania, ref errorMessage));
 
-                    writer.WriteElementString("KwotaB1", DefinicjeTypySprawozdaniaFinansowe, ((object)data[i, 7]).ToString(false, jednostkaSprawozdania, ref errorMessage), true);
+                    writer.WriteElementString("KwotaB1", DefinicjeTypySprawozdaniaFinansowe, data[i, 7].ToString(false, jednostkaSprawozdania, ref errorMessage), true);
 
                     if (data[i, 1] != null)
                     {
@@ -249,12 +249,12 @@ namespace eSprawozdania.Xml.Writers
 
         private void writePozycjaUszczegol(XmlWriter writer, object[,] data, int i, ref string errorMessage)
         {
-            writer.WriteElementString("NazwaPozycji", DefinicjeTypySprawozdaniaFinansowe, ((object)data[i, 4]).ToString(true, ref errorMessage));
+            writer.WriteElementString("NazwaPozycji", DefinicjeTypySprawozdaniaFinansowe, data[i, 4].ToString(true, ref errorMessage));
 
             writer.WriteStartElement("KwotyPozycji", DefinicjeTypySprawozdaniaFinansowe);
-            writer.WriteElementString("KwotaA", DefinicjeTypySprawozdaniaFinansowe, ((object)data[i, 5]).ToString("Kwota (bieżący rok)", true, jednostkaSprawozdania, ref errorMessage));
-            writer.WriteElementString("KwotaB", DefinicjeTypySprawozdaniaFinansowe, ((object)data[i, 6]).ToString("Kwota (poprzedni rok)", true, jednostkaSprawozdania, ref errorMessage));
-            writer.WriteElementString("KwotaB1", DefinicjeTypySprawozdaniaFinansowe, ((object)data[i, 7]).ToString(false, jednostkaSprawozdania, ref errorMessage), true);
+            writer.WriteElementString("KwotaA", DefinicjeTypySprawozdaniaFinansowe, data[i, 5].ToString("Kwota (bieżący rok)", true, jednostkaSprawozdania, ref errorMessage));
+            writer.WriteElementString("KwotaB", DefinicjeTypySprawozdaniaFinansowe, data[i, 6].ToString("Kwota (poprzedni rok)", true, jednostkaSprawozdania, ref errorMessage));
+            writer.WriteElementString("KwotaB1", DefinicjeTypySprawozdaniaFinansowe, data[i, 7].ToString(false, jednostkaSprawozdania, ref errorMessage), true);
             writer.WriteEndElement();
         }
           
@@ -318,8 +318,8 @@ namespace eSprawozdania.Xml.Writers
                         String nazwaPliku = Path.GetFileName(sciezkaDoPliku);
 
                         writer.WriteStartElement("Plik", DefinicjeTypySprawozdaniaFinansowe);
-                        writer.WriteElementString("Nazwa", DefinicjeTypySprawozdaniaFinansowe, ((object)nazwaPliku).ToString(false, ref errorMessage));
-                        writer.WriteElementString("Zawartosc", DefinicjeTypySprawozdaniaFinansowe, ((object)base64String).ToString("Ścieżka do pliku", false, ref errorMessage));
+                        writer.WriteElementString("Nazwa", DefinicjeTypySprawozdaniaFinansowe, nazwaPliku.ToString(false, ref errorMessage));
+                        writer.WriteElementString("Zawartosc", DefinicjeTypySprawozdaniaFinansowe, base64String.ToString("Ścieżka do pliku", false, ref errorMessage));
                         writer.WriteEndElement();
 
                     }
