@@ -12,8 +12,7 @@ namespace eSprawozdania.Xml.Writers
     {
         private string sprawdzWersjeZalacz(ExcelWorksheet excelWorkSheet)
         {
-            var message = excelWorkSheet.Cells["A2"]?.Value?.ToString();
-            return message;
+            return excelWorkSheet.Cells["A2"]?.Value?.ToString();
         }
 
         public void dlugiePola(XmlWriter writer, ExcelWorksheet excelWorkSheet, String excelPole, String nazwaPola)
