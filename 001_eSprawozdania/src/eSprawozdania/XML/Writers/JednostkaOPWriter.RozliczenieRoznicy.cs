@@ -12,34 +12,34 @@ namespace eSprawozdania.Xml.Writers
     public void getRozliczenieRoznicy(XmlWriter writer, ref bool bladDanych, string nazwaArkusza)
     {
       bool mistakeOccured = false;
-      var proportions = getWorkSheet(excelWorkBook,8,nazwaArkusza);
-      proportions.Protection.IsProtected = false;
-      var lastRow = getLastRowId(proportions);
-      object[,] proportionsData = proportions.GetRange("A2:H" + lastRow) as object[,]; //Dane zakładki "Rozliczenie różnicy" z arkusza EXCEL
-      object [,] errorData = new object [proportionsData.GetLength(0)-1,1];
-      writer.WriteStartElement(proportionsData[0,2].ToString());
-      for (int i = 1; i < proportionsData.GetLength(0); i++)
+      var excelWorkSheet = getWorkSheet(excelWorkBook,8,nazwaArkusza);
+      excelWorkSheet.Protection.IsProtected = false;
+      var lastRow = getLastRowId(excelWorkSheet);
+      object[,] data = excelWorkSheet.GetRange("A2:H" + lastRow) as object[,]; //Dane zakładki "Rozliczenie różnicy" z arkusza EXCEL
+      object [,] errorData = new object [data.GetLength(0)-1,1];
+      writer.WriteStartElement(data[0,2].ToString());
+      for (int i = 1; i < data.GetLength(0); i++)
       {
-        if (proportionsData[i,3]?.ToString() == "dtsf:TKwotaOkres")
+        if (data[i,3]?.ToString() == "dtsf:TKwotaOkres")
         {
-          writer.WriteStartElement(proportionsData[i,2].ToString(),DefinicjeTypySprawozdaniaFinansowe);  
-          writer.WriteElementString("RB", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(proportionsData[i,6],"Rok bieżący",true,jednostkaSprawozdania, ref errorMessage));
-          writer.WriteElementString("RP", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(proportionsData[i,7],false,jednostkaSprawozdania, ref errorMessage),true);
+          writer.WriteStartElement(data[i,2].ToString(),DefinicjeTypySprawozdaniaFinansowe);  
+          writer.WriteElementString("RB", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(data[i,6],"Rok bieżący",true,jednostkaSprawozdania, ref errorMessage));
+          writer.WriteElementString("RP", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(data[i,7],false,jednostkaSprawozdania, ref errorMessage),true);
           writer.WriteEndElement();
-          setError(proportions, errorData, i, ref errorMessage, ref mistakeOccured);
+          setError(excelWorkSheet, errorData, i, ref errorMessage, ref mistakeOccured);
         }
-        else if(proportionsData[i,3]?.ToString() == "dtsf:TPozycjaInformacjiDodatkowej" ||
-          proportionsData[i,3]?.ToString() == "dtsf:TPozycjaInformacjiDodatkowej2")
+        else if(data[i,3]?.ToString() == "dtsf:TPozycjaInformacjiDodatkowej" ||
+          data[i,3]?.ToString() == "dtsf:TPozycjaInformacjiDodatkowej2")
         {
-          writer.WriteStartElement(proportionsData[i,2].ToString(),DefinicjeTypySprawozdaniaFinansowe);
+          writer.WriteStartElement(data[i,2].ToString(),DefinicjeTypySprawozdaniaFinansowe);
           writer.WriteStartElement("Kwota",DefinicjeTypySprawozdaniaFinansowe);
           writer.WriteStartElement("RB",DefinicjeTypySprawozdaniaFinansowe);
-          rozlRoznKwoty(writer, proportions, proportionsData, errorData, "RB",i,6, ref mistakeOccured);
+          rozlRoznKwoty(writer, excelWorkSheet, data, errorData, "RB",i,6, ref mistakeOccured);
           writer.WriteEndElement();
-          if (wystepujaWartosci(proportionsData, i, 7))
+          if (wystepujaWartosci(data, i, 7))
           {
             writer.WriteStartElement("RP",DefinicjeTypySprawozdaniaFinansowe);
-            rozlRoznKwoty(writer, proportions, proportionsData, errorData, "RP",i ,7, ref mistakeOccured);
+            rozlRoznKwoty(writer, excelWorkSheet, data, errorData, "RP",i ,7, ref mistakeOccured);
             writer.WriteEndElement();
           }
           writer.WriteEndElement();
@@ -48,9 +48,9 @@ namespace eSprawozdania.Xml.Writers
         }
       }
       writer.WriteEndElement();
-      proportions.SetRangeValue("I3:I" + lastRow, errorData);
-      proportions.RangeWrape("I3:I" + lastRow, false);
-      CloseWorkSheet(proportions); 
+      excelWorkSheet.SetRangeValue("I3:I" + lastRow, errorData);
+      excelWorkSheet.RangeWrape("I3:I" + lastRow, false);
+      CloseWorkSheet(excelWorkSheet); 
       if (mistakeOccured) bladDanych = true;
     
       worksheetError(mistakeOccured, nazwaArkusza,ref globalErrorMessage);
@@ -58,16 +58,16 @@ namespace eSprawozdania.Xml.Writers
     
     private void rozlRoznKwoty(XmlWriter writer, ExcelWorksheet excelWorkSheet, object[,] data, object[,] data2, string rok, int row, int col, ref bool bladDanych)
     {
-      var error = "";
+      var nazwaPola = "";
       if(rok == "RB")
       {
-        error = "Rok bieżący (Wartość łączna)";
+        nazwaPola = "Rok bieżący (Wartość łączna)";
       }
       else
       {
-        error = "Rok poprzedni (Wartość łączna)";
+        nazwaPola = "Rok poprzedni (Wartość łączna)";
       }
-      writer.WriteElementString("KwotaA", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(data[row, col], error, true,jednostkaSprawozdania, ref errorMessage));
+      writer.WriteElementString("KwotaA", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(data[row, col], nazwaPola, true,jednostkaSprawozdania, ref errorMessage));
       setError(excelWorkSheet,data2,row ,ref errorMessage, ref bladDanych);
       writer.WriteElementString("KwotaB", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(data[row + 1, col], false,jednostkaSprawozdania, ref errorMessage),true);
       setError(excelWorkSheet,data2,row+1 ,ref errorMessage, ref bladDanych);
@@ -103,9 +103,9 @@ namespace eSprawozdania.Xml.Writers
     {
       ExcelPackage excelPackage = new ExcelPackage(new FileInfo(filePath));
       ExcelWorkbook wb = excelPackage.Workbook;
-      var eh = new ExcelHelper();
+      var excelHelper = new ExcelHelper();
       ExcelWorksheet ws;
-      ws = eh.getWorkSheet(wb, 1, "Wprowadzenie");
+      ws = excelHelper.getWorkSheet(wb, 1, "Wprowadzenie");
       ws.Protection.IsProtected = false;
       ws.Cells[18, 5].Value = error;
       ws.Cells[18, 5].Style.WrapText = true;
