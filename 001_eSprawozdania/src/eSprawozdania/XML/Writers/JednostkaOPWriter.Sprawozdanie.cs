@@ -13,8 +13,8 @@ namespace eSprawozdania.Xml.Writers
     {
         public void dlugiePola(XmlWriter writer, ExcelWorksheet excelWorkSheet, string excelPole, string nazwaPola)
         {
-            string sourcePath = excelWorkSheet.GetRange(excelPole)?.ToString();
-            if (sourcePath == null || sourcePath?.Length <= 3500)
+            string pole = excelWorkSheet.GetRange(excelPole)?.ToString();
+            if (pole == null || pole?.Length <= 3500)
             {
                 writer.WriteElementString(nazwaPola, JpkString.ToString(excelWorkSheet.GetRange(excelPole), nazwaPola, true, ref globalErrorMessage));
             }
@@ -23,19 +23,19 @@ namespace eSprawozdania.Xml.Writers
                 int i = 0;
                 do
                 {
-                    string sourcePath2 = "";
+                    string czescPola = "";
                     try
                     {
-                        sourcePath2 = sourcePath.Substring(i, 3500);
+                        czescPola = pole.Substring(i, 3500);
                     }
                     catch
                     {
-                        sourcePath2 = sourcePath.Substring(i);
+                        czescPola = pole.Substring(i);
                     }
-                    writer.WriteElementString(nazwaPola, JpkString.ToString(sourcePath2, nazwaPola, true, ref globalErrorMessage));
+                    writer.WriteElementString(nazwaPola, JpkString.ToString(czescPola, nazwaPola, true, ref globalErrorMessage));
                     i += 3500;
                 }
-                while (sourcePath.Length > i);
+                while (pole.Length > i);
             }
         }
         public void getBilans(XmlWriter writer, ref bool bladDanych)
@@ -316,8 +316,8 @@ namespace eSprawozdania.Xml.Writers
                     if (excelWorkSheet.GetRange($"D{i}") != null)
                     {
                         string localFilePath = excelWorkSheet.GetRange($"D{i}");
-                        var getrootPath = new FileInfo(xlsxPath).Directory.FullName;
-                        string base64 = FileHelper.FileToBase64(localFilePath, getrootPath);
+                        var xlsxDirectory = new FileInfo(xlsxPath).Directory.FullName;
+                        string base64 = FileHelper.FileToBase64(localFilePath, xlsxDirectory);
                         string filename = System.IO.Path.GetFileName(localFilePath);
                         writer.WriteStartElement("Plik", DefinicjeTypySprawozdaniaFinansowe);
                         writer.WriteElementString("Nazwa", DefinicjeTypySprawozdaniaFinansowe, JpkString.ToString(filename, false, ref errorMessage));
