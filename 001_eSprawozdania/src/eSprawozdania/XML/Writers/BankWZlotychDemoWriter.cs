@@ -187,20 +187,20 @@ namespace eSprawozdania.Xml.Writers
             else
             {
                 int start = 0;
-                string temp;
+                string czescPola;
                 do
                 {
-                    temp = "";
+                    czescPola = "";
                     try
                     {
-                        temp = pole.Substring(start, 3500);
+                        czescPola = pole.Substring(start, 3500);
                     }
                     catch (Exception)
                     {
-                        temp = pole.Substring(start);
+                        czescPola = pole.Substring(start);
                     }
 
-                    writer.WriteElementString(nazwaPola, JpkString.ToString(temp, nazwaPola, true, ref globalErrorMessage));
+                    writer.WriteElementString(nazwaPola, JpkString.ToString(czescPola, nazwaPola, true, ref globalErrorMessage));
                     start += 3500;
                 } while (pole.Length > start);
             }
@@ -213,55 +213,55 @@ namespace eSprawozdania.Xml.Writers
             workSheet.Protection.IsProtected = false;
 
             int lastRow = getLastRowId(workSheet) - 1;
-            object[,] row = workSheet.GetRange("A2:H" + lastRow) as object[,];
-            object[,] errors = new object[row.GetLength(0) - 1, 1];
-            string endTag = "";
+            object[,] data = workSheet.GetRange("A2:H" + lastRow) as object[,];
+            object[,] errors = new object[data.GetLength(0) - 1, 1];
+            string iloscZakonczen = "";
 
-            writer.WriteStartElement(row[0, 2].ToString());
+            writer.WriteStartElement(data[0, 2].ToString());
 
-            for (int i = 1; i < row.GetLength(0); i++)
+            for (int i = 1; i < data.GetLength(0); i++)
             {
                 string error = "";
-                if (row[i, 0]?.ToString() == "Początek")
+                if (data[i, 0]?.ToString() == "Początek")
                 {
-                    writer.WriteStartElement(row[i, 2].ToString(), BankStruktury);
-                    writer.WriteElementString("KwotaA", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(row[i, 5], "Kwota (bieżący rok)", true, ref error));
-                    writer.WriteElementString("KwotaB", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(row[i, 6], "Kwota (poprzedni rok)", true, ref error));
-                    XmlWriterExtensions.WriteElementString(writer, "KwotaB1", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(row[i, 7], false, ref error), true);
+                    writer.WriteStartElement(data[i, 2].ToString(), BankStruktury);
+                    writer.WriteElementString("KwotaA", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(data[i, 5], "Kwota (bieżący rok)", true, ref error));
+                    writer.WriteElementString("KwotaB", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(data[i, 6], "Kwota (poprzedni rok)", true, ref error));
+                    XmlWriterExtensions.WriteElementString(writer, "KwotaB1", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(data[i, 7], false, ref error), true);
                 }
 
-                else if (row[i, 3]?.ToString() == "dtsf:TPozycjaSprawozdania" || row[i, 3]?.ToString() == "dtsf:TKwotyPozycji")
+                else if (data[i, 3]?.ToString() == "dtsf:TPozycjaSprawozdania" || data[i, 3]?.ToString() == "dtsf:TKwotyPozycji")
                 {
-                    writer.WriteStartElement(row[i, 2].ToString(), BankStruktury);
-                    writer.WriteElementString("KwotaA", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(row[i, 5], "Kwota (bieżący rok)", true, ref error));
-                    writer.WriteElementString("KwotaB", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(row[i, 6], "Kwota (poprzedni rok)", true, ref error));
-                    XmlWriterExtensions.WriteElementString(writer, "KwotaB1", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(row[i, 7], false, ref error), true);
-                    if (row[i, 1] != null)
+                    writer.WriteStartElement(data[i, 2].ToString(), BankStruktury);
+                    writer.WriteElementString("KwotaA", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(data[i, 5], "Kwota (bieżący rok)", true, ref error));
+                    writer.WriteElementString("KwotaB", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(data[i, 6], "Kwota (poprzedni rok)", true, ref error));
+                    XmlWriterExtensions.WriteElementString(writer, "KwotaB1", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(data[i, 7], false, ref error), true);
+                    if (data[i, 1] != null)
                     {
-                        endTag = row[i, 1]?.ToString();
-                        for (int j = 0; j < Int32.Parse(endTag); j++)
+                        iloscZakonczen = data[i, 1]?.ToString();
+                        for (int j = 0; j < Int32.Parse(iloscZakonczen); j++)
                         {
                             writer.WriteEndElement();
                         }
                     }
                 }
 
-                else if (row[i, 3]?.ToString() == "dtsf:TKwotyPozycjiSprawozdania")
+                else if (data[i, 3]?.ToString() == "dtsf:TKwotyPozycjiSprawozdania")
                 {
-                    if (row[i, 2] != null)
+                    if (data[i, 2] != null)
                     {
-                        writer.WriteStartElement(row[i, 2].ToString(), BankStruktury);
+                        writer.WriteStartElement(data[i, 2].ToString(), BankStruktury);
                     }
-                    writer.WriteElementString("NazwaPozycji", JpkString.ToString(row[i, 4], true, ref error));
+                    writer.WriteElementString("NazwaPozycji", JpkString.ToString(data[i, 4], true, ref error));
                     writer.WriteStartElement("KwotyPozycji");
-                    writer.WriteElementString("KwotaA", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(row[i, 5], "Kwota (bieżący rok)", true, ref error));
-                    writer.WriteElementString("KwotaB", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(row[i, 6], "Kwota (poprzedni rok)", true, ref error));
-                    XmlWriterExtensions.WriteElementString(writer, "KwotaB1", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(row[i, 7], false, ref error), true);
+                    writer.WriteElementString("KwotaA", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(data[i, 5], "Kwota (bieżący rok)", true, ref error));
+                    writer.WriteElementString("KwotaB", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(data[i, 6], "Kwota (poprzedni rok)", true, ref error));
+                    XmlWriterExtensions.WriteElementString(writer, "KwotaB1", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(data[i, 7], false, ref error), true);
                     writer.WriteEndElement();
-                    if (row[i, 1] != null)
+                    if (data[i, 1] != null)
                     {
-                        endTag = row[i, 1]?.ToString();
-                        for (int j = 0; j < Int32.Parse(endTag); j++)
+                        iloscZakonczen = data[i, 1]?.ToString();
+                        for (int j = 0; j < Int32.Parse(iloscZakonczen); j++)
                         {
                             writer.WriteEndElement();
                         }
@@ -316,14 +316,14 @@ namespace eSprawozdania.Xml.Writers
                     if (workSheet.GetRange(string.Format("D{0}", i)) != null)
                     {
                         string path = workSheet.GetRange(string.Format("D{0}", i));
-                        string schemePath = new FileInfo(xlsxPath).Directory.FullName;
+                        string xlsxDirectory = new FileInfo(xlsxPath).Directory.FullName;
 
-                        string file = FileHelper.FileToBase64(path, schemePath);
+                        string base64 = FileHelper.FileToBase64(path, xlsxDirectory);
                         string fileName = System.IO.Path.GetFileName(path);
 
                         writer.WriteStartElement("Plik", DefinicjeTypySprawozdaniaFinansowe);
                         writer.WriteElementString("Nazwa", DefinicjeTypySprawozdaniaFinansowe, JpkString.ToString(fileName, false, ref errorMessage));
-                        writer.WriteElementString("Zawartosc", DefinicjeTypySprawozdaniaFinansowe, JpkString.ToString(file, "Ścieżka do pliku", false, ref errorMessage));
+                        writer.WriteElementString("Zawartosc", DefinicjeTypySprawozdaniaFinansowe, JpkString.ToString(base64, "Ścieżka do pliku", false, ref errorMessage));
                         writer.WriteEndElement();
                     }
                     writer.WriteEndElement();
