@@ -13,31 +13,31 @@ namespace eSprawozdania.Xml.Writers
         {
             ExcelWorksheet excelWorkSheet = getWorkSheet(excelWorkBook, 8, nazwaArkusza);
             excelWorkSheet.Protection.IsProtected = false;
-            int rowId = getLastRowId(excelWorkSheet);
-            int repId = 0;
+            int lastRowId = getLastRowId(excelWorkSheet);
+            int sumaWierszy = 0;
             int firstRowId = 0;
 
             int rpCol = 10;
-            string rpCol2;
-            string rpCol3;
+            string lastCol;
+            string errorCol;
             bool bladArkusza = false;
 
             if (czyUzupelniajace(excelWorkSheet))
             {
                 rpCol = 10;
-                rpCol2 = "K";
-                rpCol3 = "L";
+                lastCol = "K";
+                errorCol = "L";
                 firstRowId = 3;
             }
             else
             {
                 rpCol = 7;
-                rpCol2 = "H";
-                rpCol3 = "I";
+                lastCol = "H";
+                errorCol = "I";
                 firstRowId = 2;
             }
 
-            object[,] data = excelWorkSheet.GetRange("A" + firstRowId + ":" + rpCol2 + rowId) as object[,];
+            object[,] data = excelWorkSheet.GetRange("A" + firstRowId + ":" + lastCol + lastRowId) as object[,];
 
             object[,] data2 = new object[data.GetLength(0) - 1, 1];
             writer.WriteStartElement(data[0, 2].ToString());
@@ -71,21 +71,21 @@ namespace eSprawozdania.Xml.Writers
                         writer.WriteEndElement();
                     }
                     writer.WriteEndElement();
-                    repId = 0;
+                    sumaWierszy = 0;
 
                     if (data[i + 3, 3]?.ToString() == "dtsf:TPozycjaUzytkownikaInformacjiDodatkowej" || data[i + 3, 3]?.ToString() == "dtsf:TKwotaOkresUzytkownikaInformacjiDodatkowej")
                     {
-                        rozlRoznPozUzyt(writer, excelWorkSheet, data, data2, i + 3, rpCol, data[i + 3, 3].ToString(), ref repId, ref bladArkusza);
+                        rozlRoznPozUzyt(writer, excelWorkSheet, data, data2, i + 3, rpCol, data[i + 3, 3].ToString(), ref sumaWierszy, ref bladArkusza);
                     }
 
                     writer.WriteEndElement();
-                    i = i + 3 + repId - 1;
+                    i = i + 3 + sumaWierszy - 1;
                 }
             }
 
             writer.WriteEndElement();
-            excelWorkSheet.SetRangeValue(rpCol3 + (firstRowId + 1) + ":" + rpCol3 + rowId, data2);
-            excelWorkSheet.RangeWrape(rpCol3 + (firstRowId + 1) + ":" + rpCol3 + rowId, false);
+            excelWorkSheet.SetRangeValue(errorCol + (firstRowId + 1) + ":" + errorCol + lastRowId, data2);
+            excelWorkSheet.RangeWrape(errorCol + (firstRowId + 1) + ":" + errorCol + lastRowId, false);
             CloseWorkSheet(excelWorkSheet);
             if (bladArkusza) { bladDanych = true; }
             worksheetError(bladArkusza, nazwaArkusza, ref globalErrorMessage);
@@ -93,12 +93,12 @@ namespace eSprawozdania.Xml.Writers
 
         private void rozlRoznKwoty(XmlWriter writer, ExcelWorksheet excelWorkSheet, object[,] data, object[,] data2, string rok, int row, int col, ref bool bladDanych)
         {
-            string table;
-            if (rok == "RB") { table = "Rok bieżący (Wartość łączna)"; }
-            else { table = "Rok poprzedni (Wartość łączna)"; }
+            string nazwaPola;
+            if (rok == "RB") { nazwaPola = "Rok bieżący (Wartość łączna)"; }
+            else { nazwaPola = "Rok poprzedni (Wartość łączna)"; }
 
             writer.WriteElementString("KwotaA", DefinicjeTypySprawozdaniaFinansowe,
-                    JpkKwota.ToString(data[row, col], table, true, jednostkaSprawozdania, ref errorMessage));
+                    JpkKwota.ToString(data[row, col], nazwaPola, true, jednostkaSprawozdania, ref errorMessage));
             setError(excelWorkSheet, data2, row, ref errorMessage, ref bladDanych);
 
             writer.WriteElementString("KwotaB", DefinicjeTypySprawozdaniaFinansowe,
@@ -113,14 +113,14 @@ namespace eSprawozdania.Xml.Writers
         private void rozlRoznPozUzyt(XmlWriter writer, ExcelWorksheet excelWorkSheet, object[,] data, object[,] data2, int i, int rpCol, string typ, ref int sumaWierszy, ref bool bladDanych)
         {
             sumaWierszy = 0;
-            int repId;
+            int wierszyNaPozycje;
             if (typ == "dtsf:TPozycjaUzytkownikaInformacjiDodatkowej")
             {
-                repId = 4;
+                wierszyNaPozycje = 4;
             }
             else
             {
-                repId = 3;
+                wierszyNaPozycje = 3;
             }
 
             while (data[i, 3]?.ToString() == "dtsf:TPozycjaUzytkownikaInformacjiDodatkowej" || data[i, 3]?.ToString() == "dtsf:TKwotaOkresUzytkownikaInformacjiDodatkowej")
@@ -172,8 +172,8 @@ namespace eSprawozdania.Xml.Writers
                 writer.WriteEndElement();
                 writer.WriteEndElement();
 
-                sumaWierszy = sumaWierszy + repId;
-                i = i + repId;
+                sumaWierszy = sumaWierszy + wierszyNaPozycje;
+                i = i + wierszyNaPozycje;
             }
         }
 
@@ -221,8 +221,8 @@ namespace eSprawozdania.Xml.Writers
 
             ExcelPackage excel = new ExcelPackage(new FileInfo(filePath));
             ExcelWorkbook excelWorkBook = excel.Workbook;
-            ExcelHelper sheet = new ExcelHelper();
-            ExcelWorksheet excelWorkSheet = sheet.getWorkSheet(excelWorkBook, 1, "Wprowadzenie");
+            ExcelHelper excelHelper = new ExcelHelper();
+            ExcelWorksheet excelWorkSheet = excelHelper.getWorkSheet(excelWorkBook, 1, "Wprowadzenie");
             excelWorkSheet.Protection.IsProtected = false;
 
             excelWorkSheet.Cells[22, 5].Value = error;

@@ -131,7 +131,7 @@ namespace eSprawozdania.Xml.Writers
 		// Rachunek przepływów pieniężnych
 		public void getPrzeplywy(XmlWriter writer, ref bool bladDanych, String nazwaArkusza)
 		{
-			bool bladZmianyKapital = false;
+			bool bladPrzeplywow = false;
 			ExcelWorksheet excelWorkSheet = getWorkSheet(excelWorkBook, 6, nazwaArkusza);
 			excelWorkSheet.Protection.IsProtected = false;
 			int rowStart = 3; // 3 wiersz ze wzgledu na to, ze nie wiadomo dokladnie ktory wiersz Przeplywy startuje
@@ -148,9 +148,9 @@ namespace eSprawozdania.Xml.Writers
 
 			writer.WriteStartElement(excelData[0, 2].ToString());
 			writer.WriteStartElement(excelData[1, 2].ToString(), JednostkaInnaStruktury);
-			getData(writer, excelWorkSheet, 2, excelData, excelData2, ref bladZmianyKapital);
+			getData(writer, excelWorkSheet, 2, excelData, excelData2, ref bladPrzeplywow);
 
-			if (bladZmianyKapital == true) { bladDanych = true; }
+			if (bladPrzeplywow == true) { bladDanych = true; }
 			writer.WriteEndElement();
 			writer.WriteEndElement();
 
@@ -158,7 +158,7 @@ namespace eSprawozdania.Xml.Writers
 			excelWorkSheet.RangeWrape($"I3:I{lastRow}", false);
 
 			CloseWorkSheet(excelWorkSheet);
-			worksheetError(bladZmianyKapital, nazwaArkusza, ref globalErrorMessage);
+			worksheetError(bladPrzeplywow, nazwaArkusza, ref globalErrorMessage);
 		}
 
 		// Funkcja pobierająca dane, ktora otwiera blok, gdy w polu znajduje sie "Początek", a zamyka tyle bloków, ile podano w kolumnie [i, 1]. W przeciwnym wypadku tworzy element podrzedny z wpisanymi danymi
@@ -276,16 +276,16 @@ namespace eSprawozdania.Xml.Writers
 
 					if (excelWorkSheet.GetRange($"D{i}") != null)
 					{
-						string excelPath = excelWorkSheet.GetRange($"D{i}");
+						string filePath = excelWorkSheet.GetRange($"D{i}");
 
 						string replacementRootPath = new FileInfo(xlsxPath).Directory.FullName;
 
-						string base64File = FileHelper.FileToBase64(excelPath, replacementRootPath);
+						string base64File = FileHelper.FileToBase64(filePath, replacementRootPath);
 
-						string pathName = Path.GetFileName(excelPath);
+						string fileName = Path.GetFileName(filePath);
 
 						writer.WriteStartElement("Plik", DefinicjeTypySprawozdaniaFinansowe);
-						writer.WriteElementString("Nazwa", DefinicjeTypySprawozdaniaFinansowe, JpkString.ToString(pathName, false, ref errorMessage)); //Zapisujemy tylko nazwę pliku, bez ścieżki
+						writer.WriteElementString("Nazwa", DefinicjeTypySprawozdaniaFinansowe, JpkString.ToString(fileName, false, ref errorMessage)); //Zapisujemy tylko nazwę pliku, bez ścieżki
 						writer.WriteElementString("Zawartosc", DefinicjeTypySprawozdaniaFinansowe, JpkString.ToString(base64File,"Ścieżka do pliku", false, ref errorMessage));
 						writer.WriteEndElement();
 					}
