@@ -118,9 +118,9 @@ namespace eSprawozdania.Xml.Writers
         {
             var excelPackage = new ExcelPackage(new System.IO.FileInfo(filePath));
             var excelWorkBook = excelPackage.Workbook;
-            var eh = new ExcelHelper();
+            var excelHelper = new ExcelHelper();
 
-            var wprowadzenie = eh.getWorkSheet(excelWorkBook, 1, "Wprowadzenie");
+            var wprowadzenie = excelHelper.getWorkSheet(excelWorkBook, 1, "Wprowadzenie");
             wprowadzenie.Protection.IsProtected = false;
             wprowadzenie.Cells[4, 2].Value = error;
             wprowadzenie.Cells[4, 2].Style.WrapText = true;

@@ -16,9 +16,9 @@ namespace eSprawozdania.Xml.Writers
             string tytul)
         {
             var i = wierszPocztkowy;
-            var wierszAktywne = getLastRowId(excelWorksheet);
+            var ostatniWiersz = getLastRowId(excelWorksheet);
             while (excelWorksheet.GetRange(String.Format($"{kolumna}{i}")) != tytul &&
-                   (i < wierszAktywne))
+                   (i < ostatniWiersz))
                 i++;
             return i;
         }
@@ -39,9 +39,9 @@ namespace eSprawozdania.Xml.Writers
             excelWorkSheet.Protection.IsProtected = false;
             var lastRowId = getLastRowId(excelWorkSheet);
             var data = excelWorkSheet.GetRange("A2:H" + lastRowId) as object[,];
-            object[,] errorold = new object[(data.GetLength(0)) - 1, 1];
-            getData(writer, excelWorkSheet, 1, data, errorold, ref bladDanych);
-            excelWorkSheet.SetRangeValue($"I3:I{lastRowId}", errorold);
+            object[,] errorColumn = new object[(data.GetLength(0)) - 1, 1];
+            getData(writer, excelWorkSheet, 1, data, errorColumn, ref bladDanych);
+            excelWorkSheet.SetRangeValue($"I3:I{lastRowId}", errorColumn);
             excelWorkSheet.RangeWrape($"I3:I{lastRowId}", false);
             CloseWorkSheet(excelWorkSheet);
         }
@@ -52,11 +52,11 @@ namespace eSprawozdania.Xml.Writers
             excelWorkSheet.Protection.IsProtected = false;
             var lastRowId = getLastRowId(excelWorkSheet);
             var data = excelWorkSheet.GetRange("A2:H" + lastRowId) as object[,];
-            object[,] errorold = new object[(data.GetLength(0)) - 1, 1];
+            object[,] errorColumn = new object[(data.GetLength(0)) - 1, 1];
             writer.WriteStartElement("PozabilansoweZakladUbezpieczen");
 
-            getData(writer, excelWorkSheet, 1, data, errorold, ref bladDanych);
-            excelWorkSheet.SetRangeValue($"I3:I{lastRowId}", errorold);
+            getData(writer, excelWorkSheet, 1, data, errorColumn, ref bladDanych);
+            excelWorkSheet.SetRangeValue($"I3:I{lastRowId}", errorColumn);
             excelWorkSheet.RangeWrape($"I3:I{lastRowId}", false);
             CloseWorkSheet(excelWorkSheet);
 
@@ -69,7 +69,7 @@ namespace eSprawozdania.Xml.Writers
             excelWorkSheet.Protection.IsProtected = false;
             var lastRowId = getLastRowId(excelWorkSheet);
             var data = excelWorkSheet.GetRange("A3:H" + lastRowId) as object[,];
-            object[,] errorold = new object[(data.GetLength(0)) - 1, 1];
+            object[,] errorColumn = new object[(data.GetLength(0)) - 1, 1];
 
             var i = 4;
             var j = 7;
@@ -77,12 +77,12 @@ namespace eSprawozdania.Xml.Writers
             {
                 {
                     writer.WriteStartElement($"{data[0, 2].ToString()}");
-                    getData(writer, excelWorkSheet, 1, data, errorold, ref bladDanych);
+                    getData(writer, excelWorkSheet, 1, data, errorColumn, ref bladDanych);
                     writer.WriteEndElement();
                 }
             }
 
-            excelWorkSheet.SetRangeValue($"I4:I{lastRowId}", errorold);
+            excelWorkSheet.SetRangeValue($"I4:I{lastRowId}", errorColumn);
             excelWorkSheet.RangeWrape($"I4:I{lastRowId}", false);
             CloseWorkSheet(excelWorkSheet);
         }
@@ -101,12 +101,12 @@ namespace eSprawozdania.Xml.Writers
             excelWorkSheet.Protection.IsProtected = false;
             var lastRowId = getLastRowId(excelWorkSheet);
             var data = excelWorkSheet.GetRange("A2:H" + lastRowId) as object[,];
-            object[,] errorold = new object[(data.GetLength(0)) - 1, 1];
+            object[,] errorColumn = new object[(data.GetLength(0)) - 1, 1];
             writer.WriteStartElement($"{data[0, 2].ToString()}");
 
-            getData(writer, excelWorkSheet, 1, data, errorold, ref bladDanych);
+            getData(writer, excelWorkSheet, 1, data, errorColumn, ref bladDanych);
             writer.WriteEndElement();
-            excelWorkSheet.SetRangeValue($"I3:I{lastRowId}", errorold);
+            excelWorkSheet.SetRangeValue($"I3:I{lastRowId}", errorColumn);
             excelWorkSheet.RangeWrape($"I3:I{lastRowId}", false);
             CloseWorkSheet(excelWorkSheet);
         }
@@ -117,13 +117,13 @@ namespace eSprawozdania.Xml.Writers
             excelWorkSheet.Protection.IsProtected = false;
             var lastRowId = getLastRowId(excelWorkSheet);
             var data = excelWorkSheet.GetRange("A2:H" + lastRowId) as object[,];
-            object[,] errorold = new object[(data.GetLength(0)) - 1, 1];
+            object[,] errorColumn = new object[(data.GetLength(0)) - 1, 1];
 
             writer.WriteStartElement(data[0, 2].ToString());
 
-            getData(writer, excelWorkSheet, 1, data, errorold, ref bladDanych);
+            getData(writer, excelWorkSheet, 1, data, errorColumn, ref bladDanych);
             writer.WriteEndElement();
-            excelWorkSheet.SetRangeValue($"I3:I{lastRowId}", errorold);
+            excelWorkSheet.SetRangeValue($"I3:I{lastRowId}", errorColumn);
             excelWorkSheet.RangeWrape($"I3:I{lastRowId}", false);
             CloseWorkSheet(excelWorkSheet);
         }
@@ -134,13 +134,13 @@ namespace eSprawozdania.Xml.Writers
             excelWorkSheet.Protection.IsProtected = false;
             var lastRowId = getLastRowId(excelWorkSheet);
             var data = excelWorkSheet.GetRange("A2:H" + lastRowId) as object[,];
-            object[,] errorold = new object[(data.GetLength(0)) - 1, 1];
+            object[,] errorColumn = new object[(data.GetLength(0)) - 1, 1];
 
             writer.WriteStartElement(data[0, 2].ToString());
 
-            getData(writer, excelWorkSheet, 1, data, errorold, ref bladDanych);
+            getData(writer, excelWorkSheet, 1, data, errorColumn, ref bladDanych);
             writer.WriteEndElement();
-            excelWorkSheet.SetRangeValue($"I3:I{lastRowId}", errorold);
+            excelWorkSheet.SetRangeValue($"I3:I{lastRowId}", errorColumn);
             excelWorkSheet.RangeWrape($"I3:I{lastRowId}", false);
             CloseWorkSheet(excelWorkSheet);
         }

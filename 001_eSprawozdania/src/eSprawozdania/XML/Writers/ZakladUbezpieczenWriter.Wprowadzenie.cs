@@ -129,41 +129,41 @@ namespace eSprawozdania.Xml.Writers
             writer.WriteElementString("P_12",
                 (string)JpkString.ToString(ws.GetRange("E24"), "P_12", false, ref globalErrorMessage),
                 true);
-            int znajduje = znajdzWiersz(ws, "A", 35, "Obowiązkowe badanie rocznego sprawozdania finansowego");
+            int wierszBadania = znajdzWiersz(ws, "A", 35, "Obowiązkowe badanie rocznego sprawozdania finansowego");
             writer.WriteStartElement("P_13");
-            writer.WriteElementString("P_13A", JpkKwota.ToString(ws.GetRange(string.Format("B{0}", znajduje)),
+            writer.WriteElementString("P_13A", JpkKwota.ToString(ws.GetRange(string.Format("B{0}", wierszBadania)),
                                                                 "Obowiazkowe badanie-kwota", true,
                                                                 ref globalErrorMessage));
-            writer.WriteElementString("P_13A_Opis", JpkString.ToString(ws.GetRange(string.Format("C{0}", znajduje)),
+            writer.WriteElementString("P_13A_Opis", JpkString.ToString(ws.GetRange(string.Format("C{0}", wierszBadania)),
                                             "Obowiazkowe badanie-opis", true,
                                             ref globalErrorMessage));
             writer.WriteElementString("P_13B",
-                (string)JpkKwota.ToString(ws.GetRange(string.Format("B{0}", znajduje+1)),
+                (string)JpkKwota.ToString(ws.GetRange(string.Format("B{0}", wierszBadania+1)),
                                             "inne usługi poświadczające-kwota", false,
                                             ref globalErrorMessage),
                 true);
             writer.WriteElementString("P_13B_Opis",
-                (string)JpkString.ToString(ws.GetRange(string.Format("C{0}", znajduje+1)),
+                (string)JpkString.ToString(ws.GetRange(string.Format("C{0}", wierszBadania+1)),
                                             "inne usługi poświadczające-opis", false,
                                             ref globalErrorMessage),
                 true);
             writer.WriteElementString("P_13C",
-                (string)JpkKwota.ToString(ws.GetRange(string.Format("B{0}", znajduje+2)),
+                (string)JpkKwota.ToString(ws.GetRange(string.Format("B{0}", wierszBadania+2)),
                                             "usługi doradztwa podatkowego-kwota", false,
                                             ref globalErrorMessage),
                 true);
             writer.WriteElementString("P_13C_Opis",
-                (string)JpkString.ToString(ws.GetRange(string.Format("C{0}", znajduje+2)),
+                (string)JpkString.ToString(ws.GetRange(string.Format("C{0}", wierszBadania+2)),
                                             "usługi doradztwa podatkowego-opis", false,
                                             ref globalErrorMessage),
                 true);
             writer.WriteElementString("P_13D",
-                (string)JpkKwota.ToString(ws.GetRange(string.Format("B{0}", znajduje+3)),
+                (string)JpkKwota.ToString(ws.GetRange(string.Format("B{0}", wierszBadania+3)),
                                             "pozostałe usługi-kwota", false,
                                             ref globalErrorMessage),
                 true);
             writer.WriteElementString("P_13D_Opis",
-                (string)JpkString.ToString(ws.GetRange(string.Format("C{0}", znajduje+3)),
+                (string)JpkString.ToString(ws.GetRange(string.Format("C{0}", wierszBadania+3)),
                                             "pozostałe usługi-opis", false,
                                             ref globalErrorMessage),
                 true);
