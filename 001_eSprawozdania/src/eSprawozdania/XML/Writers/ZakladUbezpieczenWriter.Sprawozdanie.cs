@@ -71,9 +71,7 @@ namespace eSprawozdania.Xml.Writers
             var data = excelWorkSheet.GetRange("A3:H" + lastRowId) as object[,];
             object[,] errorColumn = new object[(data.GetLength(0)) - 1, 1];
 
-            var i = 4;
-            var j = 7;
-            if (czyNazwaGrupy(excelWorkSheet, i, "F") || czyArkuszWypelniony(excelWorkSheet, j, "F", "G"))
+            if (czyNazwaGrupy(excelWorkSheet, 4, "F") || czyArkuszWypelniony(excelWorkSheet, 7, "F", "G"))
             {
                 {
                     writer.WriteStartElement($"{data[0, 2].ToString()}");
