@@ -105,10 +105,10 @@ namespace JPK.Helpers
             return false;
         }
 
-        protected void clearErrors(ExcelWorksheet excelWorkSheet, int firstColumn, string errorColumn)
+        protected void clearErrors(ExcelWorksheet excelWorkSheet, int firstRow, string errorColumn)
         {
             int rowCount = getLastRowId(excelWorkSheet);
-            for (int i = rowCount; i >= firstColumn; i--)
+            for (int i = rowCount; i >= firstRow; i--)
             {
                 string tresc = excelWorkSheet.GetRange(String.Format("{0}{1}", errorColumn, i));
                 if (tresc != null)

@@ -42,19 +42,19 @@ namespace JPK.Helpers
             }
         }
 
-        internal void AddFile(string path, string nip, string extension)
+        internal void AddFile(string path, string type, string extension)
         {
             var list = GetData();
-            var newItem = new RecentFileModel { Type = nip, Extension = extension, Path = path };
-            var fileListForNip = list.Where(w => w.Type == nip && w.Extension == extension).ToList();
+            var newItem = new RecentFileModel { Type = type, Extension = extension, Path = path };
+            var fileListForType = list.Where(w => w.Type == type && w.Extension == extension).ToList();
 
-            if (fileListForNip.Where(w => w.Path == path).Count() > 0)
+            if (fileListForType.Where(w => w.Path == path).Count() > 0)
             {
-                list.RemoveAll(w => w.Path == path && w.Type == nip);
+                list.RemoveAll(w => w.Path == path && w.Type == type);
             }
-            else if (fileListForNip.Count >= AppConfig.MaxNumberOfFiles)
+            else if (fileListForType.Count >= AppConfig.MaxNumberOfFiles)
             {
-                list.Remove(fileListForNip.First());
+                list.Remove(fileListForType.First());
             }
             list.Add(newItem);
 
