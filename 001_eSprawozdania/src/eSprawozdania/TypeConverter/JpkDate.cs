@@ -23,8 +23,7 @@ namespace eSprawozdania.TypeConverter
             {
                 if (value is DateTime?)
                 {
-                    DateTime? nullable = value as DateTime?;
-                    return nullable.Value.ToString("yyyy-MM-dd");
+                    return (value as DateTime?).Value.ToString("yyyy-MM-dd");
                 }
                 if (value is string)
                 {
@@ -36,8 +35,7 @@ namespace eSprawozdania.TypeConverter
                         }
                         return "";
                     }
-                    DateTime time = DateTime.Parse(value.ToString());
-                    return time.ToString("yyyy-MM-dd");
+                    return DateTime.Parse(value.ToString()).ToString("yyyy-MM-dd");
                 }
                 return DateTime.FromOADate(double.Parse(value.ToString())).ToString("yyyy-MM-dd");
             }
@@ -69,8 +67,7 @@ namespace eSprawozdania.TypeConverter
             {
                 if (value is DateTime?)
                 {
-                    DateTime? nullable = value as DateTime?;
-                    return nullable.Value.ToString("yyyy-MM-dd");
+                    return (value as DateTime?).Value.ToString("yyyy-MM-dd");
                 }
                 if (value is string)
                 {
@@ -82,8 +79,7 @@ namespace eSprawozdania.TypeConverter
                         }
                         return "";
                     }
-                    DateTime time = DateTime.Parse(value.ToString());
-                    return time.ToString("yyyy-MM-dd");
+                    return DateTime.Parse(value.ToString()).ToString("yyyy-MM-dd");
                 }
                 return DateTime.FromOADate(double.Parse(value.ToString())).ToString("yyyy-MM-dd");
             }
