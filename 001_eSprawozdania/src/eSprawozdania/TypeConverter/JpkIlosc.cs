@@ -17,7 +17,7 @@ namespace eSprawozdania.TypeConverter
             }
             try
             {
-                return new double?(double.Parse(value.ToString().Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator).ToString()));
+                return new double?(double.Parse(value.ToString().Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator)));
             }
             catch
             {
@@ -38,7 +38,7 @@ namespace eSprawozdania.TypeConverter
             }
             try
             {
-                return double.Parse(value.ToString().Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator).ToString()).ToString("0.000000").Replace(",", ".");
+                return double.Parse(value.ToString().Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator)).ToString("0.000000").Replace(",", ".");
             }
             catch
             {
@@ -66,7 +66,7 @@ namespace eSprawozdania.TypeConverter
             }
             try
             {
-                return double.Parse(value.ToString().Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator).ToString()).ToString("0.000000").Replace(",", ".");
+                return double.Parse(value.ToString().Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator)).ToString("0.000000").Replace(",", ".");
             }
             catch
             {

@@ -17,7 +17,7 @@ namespace eSprawozdania.TypeConverter
             }
             try
             {
-                return new double?(double.Parse(value.Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator).ToString()));
+                return new double?(double.Parse(value.Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator)));
             }
             catch
             {
@@ -38,7 +38,7 @@ namespace eSprawozdania.TypeConverter
             }
             try
             {
-                return double.Parse(value.ToString().Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator).ToString()).ToString("0.00").Replace(",", ".");
+                return double.Parse(value.ToString().Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator)).ToString("0.00").Replace(",", ".");
             }
             catch
             {
@@ -66,7 +66,7 @@ namespace eSprawozdania.TypeConverter
             }
             try
             {
-                return double.Parse(value.ToString().Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator).ToString()).ToString("0.00").Replace(",", ".");
+                return double.Parse(value.ToString().Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator)).ToString("0.00").Replace(",", ".");
             }
             catch
             {
@@ -86,7 +86,7 @@ namespace eSprawozdania.TypeConverter
         {
             try
             {
-                return double.Parse(value.Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator).ToString());
+                return double.Parse(value.Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator));
             }
             catch
             {
@@ -110,7 +110,7 @@ namespace eSprawozdania.TypeConverter
                 {
                     return value.ToString();
                 }
-                return double.Parse(value.ToString().Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator).ToString()).ToString("0.00").Replace(",", ".");
+                return double.Parse(value.ToString().Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator)).ToString("0.00").Replace(",", ".");
             }
             catch
             {
@@ -142,7 +142,7 @@ namespace eSprawozdania.TypeConverter
                 {
                     return value.ToString();
                 }
-                return double.Parse(value.ToString().Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator).ToString()).ToString("0.00").Replace(",", ".");
+                return double.Parse(value.ToString().Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator)).ToString("0.00").Replace(",", ".");
             }
             catch
             {

@@ -17,7 +17,7 @@ namespace eSprawozdania.TypeConverter
             }
             try
             {
-                return double.Parse(value.ToString().Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator).ToString()).ToString("0.00").Replace(",", ".");
+                return double.Parse(value.ToString().Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator)).ToString("0.00").Replace(",", ".");
             }
             catch
             {
@@ -45,7 +45,7 @@ namespace eSprawozdania.TypeConverter
             }
             try
             {
-                return double.Parse(value.ToString().Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator).ToString()).ToString("0.00").Replace(",", ".");
+                return double.Parse(value.ToString().Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator)).ToString("0.00").Replace(",", ".");
             }
             catch
             {
