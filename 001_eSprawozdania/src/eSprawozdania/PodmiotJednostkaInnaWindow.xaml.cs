@@ -22,7 +22,7 @@ namespace eSprawozdania
         {
         }
 
-        public PodmiotJednostkaInnaWindow(string nip)
+        public PodmiotJednostkaInnaWindow(string reportCode)
         {
             InitializeComponent();
 
@@ -41,8 +41,8 @@ namespace eSprawozdania
             }
 
             // Pobierz dane klienta
-            ReportsList raportShort = new ReportsList();
-            model = raportShort.GetData(nip);
+            ReportsList reportsList = new ReportsList();
+            model = reportsList.GetData(reportCode);
             this.DataContext = model;
         }
 

@@ -9,10 +9,10 @@ namespace eSprawozdania.Templates
 {
     public class TemplateCreator : ExcelHelper
     {
-        internal void CreateNewFile(string nip, JpkType type, string filePath, bool openFile = true)
+        internal void CreateNewFile(string reportCode, JpkType type, string filePath, bool openFile = true)
         {
             var reportsList = new ReportsList();
-            ReportModel raport = reportsList.GetData(nip);
+            ReportModel raport = reportsList.GetData(reportCode);
             Helper.CreateNewJPK(JpkProp.Values[type].ExcelTempPath, filePath);
             var excelPackage = new ExcelPackage(new FileInfo(filePath));
             ExcelWorkbook excelWb = excelPackage.Workbook;
