@@ -26,10 +26,10 @@ namespace CrashHandler {
                 }
                 catch (Exception e) {
                     // get info from WMI (which is much slower)
-                    var managementObject = new ManagementObjectSearcher("SELECT * FROM Win32_OperatingSystem");
+                    var searcher = new ManagementObjectSearcher("SELECT * FROM Win32_OperatingSystem");
 
                     object caption =
-                        (from os in managementObject.Get().OfType<ManagementObject>()
+                        (from os in searcher.Get().OfType<ManagementObject>()
                          select os.GetPropertyValue("Caption")).FirstOrDefault();
                     platform = caption == null ? "Unknown" : caption.ToString();
                 }
