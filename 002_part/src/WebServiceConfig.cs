@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using System.Management; // add reference to naget package "System.Management"
+using System.Management; // add reference to NuGet package "System.Management"
 using Microsoft.Win32;
 
 namespace CrashHandler {
