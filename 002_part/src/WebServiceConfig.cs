@@ -80,8 +80,7 @@ namespace CrashHandler {
         }
 
         public static void RegisterDefault(string url, string key, string product, string version, string service) {
-            var config = new WebServiceConfig(url, key, product, version, service);
-            WebServiceConfig.Default = config;
+            WebServiceConfig.Default = new WebServiceConfig(url, key, product, version, service);
         }
     }
 }

@@ -27,8 +27,7 @@ namespace eSprawozdania
         private static void MyHandler(object sender, UnhandledExceptionEventArgs args)
         {
             Exception e = (Exception)args.ExceptionObject;
-            CrashReport crashReport = new CrashReport("Błąd", e);
-            crashReport.ShowDialog();
+            new CrashReport("Błąd", e).ShowDialog();
 
         }
 

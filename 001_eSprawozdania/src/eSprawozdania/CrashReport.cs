@@ -55,8 +55,7 @@ namespace eSprawozdania
         {
             try
             {
-                CrashHandler.Crash crash = CrashHandler.Crash.Create(exception, message, null);
-                crash.Send();
+                CrashHandler.Crash.Create(exception, message, null).Send();
             }
             catch
             {
