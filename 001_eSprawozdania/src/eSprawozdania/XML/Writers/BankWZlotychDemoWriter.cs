@@ -214,7 +214,7 @@ namespace eSprawozdania.Xml.Writers
 
             int lastRow = getLastRowId(workSheet) - 1;
             object[,] data = workSheet.GetRange("A2:H" + lastRow) as object[,];
-            object[,] errors = new object[data.GetLength(0) - 1, 1];
+            object[,] errorTable = new object[data.GetLength(0) - 1, 1];
             string iloscZakonczen = "";
 
             writer.WriteStartElement(data[0, 2].ToString());
@@ -267,7 +267,7 @@ namespace eSprawozdania.Xml.Writers
                         }
                     }
                 }
-                SetErrorColumn(workSheet, errors, i, error);
+                SetErrorColumn(workSheet, errorTable, i, error);
 
                 if (error != "")
                 {
@@ -277,7 +277,7 @@ namespace eSprawozdania.Xml.Writers
             }
 
             writer.WriteEndElement();
-            workSheet.SetRangeValue("I3:I" + lastRow, errors);
+            workSheet.SetRangeValue("I3:I" + lastRow, errorTable);
             workSheet.RangeWrape("I3:I" + lastRow, false);
             CloseWorkSheet(workSheet);
 

@@ -39,7 +39,7 @@ namespace eSprawozdania.Xml.Writers
 
             object[,] data = excelWorkSheet.GetRange("A" + firstRowId + ":" + lastCol + lastRowId) as object[,];
 
-            object[,] data2 = new object[data.GetLength(0) - 1, 1];
+            object[,] errorTable = new object[data.GetLength(0) - 1, 1];
             writer.WriteStartElement(data[0, 2].ToString());
 
             for (int i = 1; i < data.GetLength(0); i++)
@@ -54,20 +54,20 @@ namespace eSprawozdania.Xml.Writers
                         JpkKwota.ToString(data[i, rpCol], false, jednostkaSprawozdania, ref errorMessage), true);
                     writer.WriteEndElement();
 
-                    setError(excelWorkSheet, data2, i, ref errorMessage, ref bladArkusza);
+                    setError(excelWorkSheet, errorTable, i, ref errorMessage, ref bladArkusza);
                 }
                 else if (data[i, 3]?.ToString() == "dtsf:TPozycjaInformacjiDodatkowej" || data[i, 3]?.ToString() == "dtsf:TPozycjaInformacjiDodatkowej2")
                 {
                     writer.WriteStartElement(data[i, 2].ToString(), DefinicjeTypySprawozdaniaFinansowe);
                     writer.WriteStartElement("Kwota", DefinicjeTypySprawozdaniaFinansowe);
                     writer.WriteStartElement("RB", DefinicjeTypySprawozdaniaFinansowe);
-                    rozlRoznKwoty(writer, excelWorkSheet, data, data2, "RB", i, 6, ref bladArkusza);
+                    rozlRoznKwoty(writer, excelWorkSheet, data, errorTable, "RB", i, 6, ref bladArkusza);
                     writer.WriteEndElement();
 
                     if (wystepujaWartosci(data, i, rpCol))
                     {
                         writer.WriteStartElement("RP", DefinicjeTypySprawozdaniaFinansowe);
-                        rozlRoznKwoty(writer, excelWorkSheet, data, data2, "RP", i, rpCol, ref bladArkusza);
+                        rozlRoznKwoty(writer, excelWorkSheet, data, errorTable, "RP", i, rpCol, ref bladArkusza);
                         writer.WriteEndElement();
                     }
                     writer.WriteEndElement();
@@ -75,7 +75,7 @@ namespace eSprawozdania.Xml.Writers
 
                     if (data[i + 3, 3]?.ToString() == "dtsf:TPozycjaUzytkownikaInformacjiDodatkowej" || data[i + 3, 3]?.ToString() == "dtsf:TKwotaOkresUzytkownikaInformacjiDodatkowej")
                     {
-                        rozlRoznPozUzyt(writer, excelWorkSheet, data, data2, i + 3, rpCol, data[i + 3, 3].ToString(), ref sumaWierszy, ref bladArkusza);
+                        rozlRoznPozUzyt(writer, excelWorkSheet, data, errorTable, i + 3, rpCol, data[i + 3, 3].ToString(), ref sumaWierszy, ref bladArkusza);
                     }
 
                     writer.WriteEndElement();
@@ -84,14 +84,14 @@ namespace eSprawozdania.Xml.Writers
             }
 
             writer.WriteEndElement();
-            excelWorkSheet.SetRangeValue(errorCol + (firstRowId + 1) + ":" + errorCol + lastRowId, data2);
+            excelWorkSheet.SetRangeValue(errorCol + (firstRowId + 1) + ":" + errorCol + lastRowId, errorTable);
             excelWorkSheet.RangeWrape(errorCol + (firstRowId + 1) + ":" + errorCol + lastRowId, false);
             CloseWorkSheet(excelWorkSheet);
             if (bladArkusza) { bladDanych = true; }
             worksheetError(bladArkusza, nazwaArkusza, ref globalErrorMessage);
         }
 
-        private void rozlRoznKwoty(XmlWriter writer, ExcelWorksheet excelWorkSheet, object[,] data, object[,] data2, string rok, int row, int col, ref bool bladDanych)
+        private void rozlRoznKwoty(XmlWriter writer, ExcelWorksheet excelWorkSheet, object[,] data, object[,] errorTable, string rok, int row, int col, ref bool bladDanych)
         {
             string nazwaPola;
             if (rok == "RB") { nazwaPola = "Rok bieżący (Wartość łączna)"; }
@@ -99,18 +99,18 @@ namespace eSprawozdania.Xml.Writers
 
             writer.WriteElementString("KwotaA", DefinicjeTypySprawozdaniaFinansowe,
                     JpkKwota.ToString(data[row, col], nazwaPola, true, jednostkaSprawozdania, ref errorMessage));
-            setError(excelWorkSheet, data2, row, ref errorMessage, ref bladDanych);
+            setError(excelWorkSheet, errorTable, row, ref errorMessage, ref bladDanych);
 
             writer.WriteElementString("KwotaB", DefinicjeTypySprawozdaniaFinansowe,
                 JpkKwota.ToString(data[row + 1, col], false, jednostkaSprawozdania, ref errorMessage), true);
-            setError(excelWorkSheet, data2, row + 1, ref errorMessage, ref bladDanych);
+            setError(excelWorkSheet, errorTable, row + 1, ref errorMessage, ref bladDanych);
 
             writer.WriteElementString("KwotaC", DefinicjeTypySprawozdaniaFinansowe,
                 JpkKwota.ToString(data[row + 2, col], false, jednostkaSprawozdania, ref errorMessage), true);
-            setError(excelWorkSheet, data2, row + 2, ref errorMessage, ref bladDanych);
+            setError(excelWorkSheet, errorTable, row + 2, ref errorMessage, ref bladDanych);
         }
 
-        private void rozlRoznPozUzyt(XmlWriter writer, ExcelWorksheet excelWorkSheet, object[,] data, object[,] data2, int i, int rpCol, string typ, ref int sumaWierszy, ref bool bladDanych)
+        private void rozlRoznPozUzyt(XmlWriter writer, ExcelWorksheet excelWorkSheet, object[,] data, object[,] errorTable, int i, int rpCol, string typ, ref int sumaWierszy, ref bool bladDanych)
         {
             sumaWierszy = 0;
             int wierszyNaPozycje;
@@ -136,7 +136,7 @@ namespace eSprawozdania.Xml.Writers
                     writer.WriteStartElement("Kwota", DefinicjeTypySprawozdaniaFinansowe);
                 }
 
-                rozlRoznKwoty(writer, excelWorkSheet, data, data2, "RB", i, 6, ref bladDanych);
+                rozlRoznKwoty(writer, excelWorkSheet, data, errorTable, "RB", i, 6, ref bladDanych);
 
                 if (typ == "dtsf:TPozycjaUzytkownikaInformacjiDodatkowej")
                 {
@@ -155,7 +155,7 @@ namespace eSprawozdania.Xml.Writers
                     writer.WriteElementString("Lit", DefinicjeTypySprawozdaniaFinansowe,
                         JpkString.ToString(data[i + 3, 9], "Litera", false, ref errorMessage), true);
 
-                    setError(excelWorkSheet, data2, i + 3, ref errorMessage, ref bladDanych);       
+                    setError(excelWorkSheet, errorTable, i + 3, ref errorMessage, ref bladDanych);       
 
                     writer.WriteEndElement();
                 }
@@ -165,7 +165,7 @@ namespace eSprawozdania.Xml.Writers
                 if (wystepujaWartosci(data, i, rpCol))
                 {
                     writer.WriteStartElement("RP", DefinicjeTypySprawozdaniaFinansowe);
-                    rozlRoznKwoty(writer, excelWorkSheet, data, data2, "RP", i, rpCol, ref bladDanych);
+                    rozlRoznKwoty(writer, excelWorkSheet, data, errorTable, "RP", i, rpCol, ref bladDanych);
                     writer.WriteEndElement();
                 }
 
@@ -191,13 +191,13 @@ namespace eSprawozdania.Xml.Writers
             return false;
         }
 
-        private void setError(ExcelWorksheet excelWorkSheet, object[,] data2, int i, ref string errorMessage, ref bool bladDanych)
+        private void setError(ExcelWorksheet excelWorkSheet, object[,] errorTable, int i, ref string errorMessage, ref bool bladDanych)
         {
-            if (data2[i - 1, 0] != null)
+            if (errorTable[i - 1, 0] != null)
             {
-                errorMessage = data2[i - 1, 0].ToString() + " " + errorMessage;
+                errorMessage = errorTable[i - 1, 0].ToString() + " " + errorMessage;
             }
-            SetErrorColumn(excelWorkSheet, data2, i, errorMessage);
+            SetErrorColumn(excelWorkSheet, errorTable, i, errorMessage);
             if (errorMessage != "") { bladDanych = true; }
             errorMessage = "";
         }

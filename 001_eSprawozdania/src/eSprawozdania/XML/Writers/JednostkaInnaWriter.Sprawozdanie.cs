@@ -49,16 +49,16 @@ namespace eSprawozdania.Xml.Writers
 			int lastRow = getLastRowId(excelWorkSheet);
 
 			object[,] excelData = excelWorkSheet.GetRange($"A2:H{lastRow}") as object[,];
-			object[,] excelData2 = new object[excelData.GetLength(0) - 1 , 1];  
+			object[,] errorTable = new object[excelData.GetLength(0) - 1 , 1];  
 
 			writer.WriteStartElement(excelData[0,2].ToString());
 			writer.WriteStartElement(excelData[1, 2].ToString(), JednostkaInnaStruktury);
-			getData(writer, excelWorkSheet, 2, excelData, excelData2, ref bladRZiS);
+			getData(writer, excelWorkSheet, 2, excelData, errorTable, ref bladRZiS);
 			if(bladRZiS == true) { bladDanych = true; }     
 			writer.WriteEndElement();
 			writer.WriteEndElement();
 
-			excelWorkSheet.SetRangeValue($"I3:I{lastRow}", excelData2);
+			excelWorkSheet.SetRangeValue($"I3:I{lastRow}", errorTable);
 			excelWorkSheet.RangeWrape($"I3:I{lastRow}", false);
 			
 			CloseWorkSheet(excelWorkSheet);
@@ -81,16 +81,16 @@ namespace eSprawozdania.Xml.Writers
 			int lastRow = getLastRowId(excelWorkSheet);
 
 			object[,] excelData = excelWorkSheet.GetRange($"A2:H{lastRow}") as object[,];
-			object[,] excelData2 = new object[excelData.GetLength(0) - 1, 1];
+			object[,] errorTable = new object[excelData.GetLength(0) - 1, 1];
 
 			writer.WriteStartElement(excelData[0, 2].ToString());
 		
-			getData(writer, excelWorkSheet, 1, excelData, excelData2, ref bladZmianyKapital);
+			getData(writer, excelWorkSheet, 1, excelData, errorTable, ref bladZmianyKapital);
 
 			if (bladZmianyKapital == true) { bladDanych = true; }
 			writer.WriteEndElement();
 
-			excelWorkSheet.SetRangeValue($"I3:I{lastRow}", excelData2);
+			excelWorkSheet.SetRangeValue($"I3:I{lastRow}", errorTable);
 			excelWorkSheet.RangeWrape($"I3:I{lastRow}", false);
 
 			CloseWorkSheet(excelWorkSheet);
@@ -116,12 +116,12 @@ namespace eSprawozdania.Xml.Writers
 			int lastRow = getLastRowId(excelWorkSheet);
 
 			object[,] excelData = excelWorkSheet.GetRange($"A2:H{lastRow}") as object[,];
-			object[,] excelData2 = new object[excelData.GetLength(0) - 1, 1];
+			object[,] errorTable = new object[excelData.GetLength(0) - 1, 1];
 			
-			getData(writer, excelWorkSheet, 1, excelData, excelData2, ref bladBilans);
+			getData(writer, excelWorkSheet, 1, excelData, errorTable, ref bladBilans);
 			if (bladBilans == true) { bladDanych = true; }     
 			
-			excelWorkSheet.SetRangeValue($"I3:I{lastRow}", excelData2);
+			excelWorkSheet.SetRangeValue($"I3:I{lastRow}", errorTable);
 			excelWorkSheet.RangeWrape($"I3:I{lastRow}", false);
 			
 			CloseWorkSheet(excelWorkSheet);
@@ -144,17 +144,17 @@ namespace eSprawozdania.Xml.Writers
 			int lastRow = getLastRowId(excelWorkSheet);
 
 			object[,] excelData = excelWorkSheet.GetRange($"A2:H{lastRow}") as object[,];
-			object[,] excelData2 = new object[excelData.GetLength(0) - 1, 1];
+			object[,] errorTable = new object[excelData.GetLength(0) - 1, 1];
 
 			writer.WriteStartElement(excelData[0, 2].ToString());
 			writer.WriteStartElement(excelData[1, 2].ToString(), JednostkaInnaStruktury);
-			getData(writer, excelWorkSheet, 2, excelData, excelData2, ref bladPrzeplywow);
+			getData(writer, excelWorkSheet, 2, excelData, errorTable, ref bladPrzeplywow);
 
 			if (bladPrzeplywow == true) { bladDanych = true; }
 			writer.WriteEndElement();
 			writer.WriteEndElement();
 
-			excelWorkSheet.SetRangeValue($"I3:I{lastRow}", excelData2);
+			excelWorkSheet.SetRangeValue($"I3:I{lastRow}", errorTable);
 			excelWorkSheet.RangeWrape($"I3:I{lastRow}", false);
 
 			CloseWorkSheet(excelWorkSheet);
@@ -162,7 +162,7 @@ namespace eSprawozdania.Xml.Writers
 		}
 
 		// Funkcja pobierająca dane, ktora otwiera blok, gdy w polu znajduje sie "Początek", a zamyka tyle bloków, ile podano w kolumnie [i, 1]. W przeciwnym wypadku tworzy element podrzedny z wpisanymi danymi
-		public void getData(XmlWriter writer, ExcelWorksheet excelWorkSheet, int k, object[,] data, object[,] data2, ref bool bladDanych)
+		public void getData(XmlWriter writer, ExcelWorksheet excelWorkSheet, int k, object[,] data, object[,] errorTable, ref bool bladDanych)
 		{
 			string ElementsCount = "";
 			for (int i = k; i < data.GetLength(0); i++) {
@@ -226,7 +226,7 @@ namespace eSprawozdania.Xml.Writers
                         }
 					}	
 				}
-				SetErrorColumn(excelWorkSheet, data2, i, errorMessage); // Zapisuje błędy z errorMessage do kolumny błędów arkusza
+				SetErrorColumn(excelWorkSheet, errorTable, i, errorMessage); // Zapisuje błędy z errorMessage do kolumny błędów arkusza
 				if (errorMessage != "")
 				{
 					bladDanych = true;

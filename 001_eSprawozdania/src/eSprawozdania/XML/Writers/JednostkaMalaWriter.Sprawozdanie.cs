@@ -47,7 +47,7 @@ namespace eSprawozdania.Xml.Writers
             excelWorkSheet.Protection.IsProtected = false;
             int lastRowId = getLastRowId(excelWorkSheet);
             object[,] data = (object[,])excelWorkSheet.GetRange($"A2:H{lastRowId}");
-            object[,] data2 = new object[data.GetLength(0) - 1, 1];
+            object[,] errorTable = new object[data.GetLength(0) - 1, 1];
             string przestrzenNazw;
             if (zgodnoscZalacznik == "zal5")
             {
@@ -68,11 +68,11 @@ namespace eSprawozdania.Xml.Writers
             }
 
             writer.WriteStartElement(data[1, 2].ToString(), przestrzenNazw);
-            getData(writer, excelWorkSheet, 2, data, data2, przestrzenNazw, ref bladDanych);
+            getData(writer, excelWorkSheet, 2, data, errorTable, przestrzenNazw, ref bladDanych);
             writer.WriteEndElement();
             writer.WriteEndElement();
 
-            excelWorkSheet.SetRangeValue($"I3:I{lastRowId}", data2);
+            excelWorkSheet.SetRangeValue($"I3:I{lastRowId}", errorTable);
             excelWorkSheet.RangeWrape($"I3:I{lastRowId}", false);
             CloseWorkSheet(excelWorkSheet);
         }
@@ -87,13 +87,13 @@ namespace eSprawozdania.Xml.Writers
 
             int lastRowId = getLastRowId(excelWorkSheet);
             object[,] data = (object[,])excelWorkSheet.GetRange($"A2:H{lastRowId}");
-            object[,] data2 = new object[data.GetLength(0) - 1, 1];
+            object[,] errorTable = new object[data.GetLength(0) - 1, 1];
 
             writer.WriteStartElement(data[0, 2].ToString());
-            getData(writer, excelWorkSheet, 1, data, data2, JednostkaInnaStruktury, ref bladDanych);
+            getData(writer, excelWorkSheet, 1, data, errorTable, JednostkaInnaStruktury, ref bladDanych);
             writer.WriteEndElement();
 
-            excelWorkSheet.SetRangeValue($"I3:I{lastRowId}", data2);
+            excelWorkSheet.SetRangeValue($"I3:I{lastRowId}", errorTable);
             excelWorkSheet.RangeWrape($"I3:I{lastRowId}", false);
             CloseWorkSheet(excelWorkSheet);
         }
@@ -121,7 +121,7 @@ namespace eSprawozdania.Xml.Writers
             int lastRowId = getLastRowId(excelWorkSheet);
             
             object[,] data = (object[,])excelWorkSheet.GetRange("A2:H" + lastRowId);
-            object[,] data2 = new object[data.GetLength(0) - 1, 1];
+            object[,] errorTable = new object[data.GetLength(0) - 1, 1];
             string przestrzenNazw;
             if (zgodnoscZalacznik == "zal5")
             {
@@ -132,9 +132,9 @@ namespace eSprawozdania.Xml.Writers
                 przestrzenNazw = JednostkaInnaStruktury;
             }
 
-            getData(writer, excelWorkSheet, 1, data, data2, przestrzenNazw, ref bladDanych);
+            getData(writer, excelWorkSheet, 1, data, errorTable, przestrzenNazw, ref bladDanych);
 
-            excelWorkSheet.SetRangeValue("I3:I" + lastRowId, data2);
+            excelWorkSheet.SetRangeValue("I3:I" + lastRowId, errorTable);
             excelWorkSheet.RangeWrape("I3:I" + lastRowId, false);
             CloseWorkSheet(excelWorkSheet);
         }
@@ -148,20 +148,20 @@ namespace eSprawozdania.Xml.Writers
 
             int lastRowId = getLastRowId(excelWorkSheet);
             object[,] data = (object[,])excelWorkSheet.GetRange($"A2:H{lastRowId}");
-            object[,] data2 = new object[data.GetLength(0) - 1, 1];
+            object[,] errorTable = new object[data.GetLength(0) - 1, 1];
 
             writer.WriteStartElement(data[0, 2].ToString());
             writer.WriteStartElement(data[1, 2].ToString(), JednostkaInnaStruktury);
-            getData(writer, excelWorkSheet, 2, data, data2, JednostkaInnaStruktury, ref bladDanych);
+            getData(writer, excelWorkSheet, 2, data, errorTable, JednostkaInnaStruktury, ref bladDanych);
             writer.WriteEndElement();
             writer.WriteEndElement();
 
-            excelWorkSheet.SetRangeValue($"I3:I{lastRowId}", data2);
+            excelWorkSheet.SetRangeValue($"I3:I{lastRowId}", errorTable);
             excelWorkSheet.RangeWrape($"I3:I{lastRowId}", false);
             CloseWorkSheet(excelWorkSheet);
         }
 
-        public void getData(XmlWriter writer, ExcelWorksheet excelWorkSheet, int k, object[,] data, object[,] data2, string przestrzenNazw, ref bool bladDanych)
+        public void getData(XmlWriter writer, ExcelWorksheet excelWorkSheet, int k, object[,] data, object[,] errorTable, string przestrzenNazw, ref bool bladDanych)
         {
             String numberOfLevelsClosed = "";
             for (int i = k;
@@ -239,7 +239,7 @@ namespace eSprawozdania.Xml.Writers
                     }
                 }
 
-                SetErrorColumn(excelWorkSheet, data2, i, errorMessage);
+                SetErrorColumn(excelWorkSheet, errorTable, i, errorMessage);
                 if (errorMessage != "") bladDanych = true;
 
             }

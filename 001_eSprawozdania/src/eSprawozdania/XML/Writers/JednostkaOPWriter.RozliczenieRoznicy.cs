@@ -16,7 +16,7 @@ namespace eSprawozdania.Xml.Writers
       excelWorkSheet.Protection.IsProtected = false;
       var lastRow = getLastRowId(excelWorkSheet);
       object[,] data = excelWorkSheet.GetRange("A2:H" + lastRow) as object[,]; //Dane zakładki "Rozliczenie różnicy" z arkusza EXCEL
-      object [,] errorData = new object [data.GetLength(0)-1,1];
+      object [,] errorTable = new object [data.GetLength(0)-1,1];
       writer.WriteStartElement(data[0,2].ToString());
       for (int i = 1; i < data.GetLength(0); i++)
       {
@@ -26,7 +26,7 @@ namespace eSprawozdania.Xml.Writers
           writer.WriteElementString("RB", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(data[i,6],"Rok bieżący",true,jednostkaSprawozdania, ref errorMessage));
           writer.WriteElementString("RP", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(data[i,7],false,jednostkaSprawozdania, ref errorMessage),true);
           writer.WriteEndElement();
-          setError(excelWorkSheet, errorData, i, ref errorMessage, ref mistakeOccured);
+          setError(excelWorkSheet, errorTable, i, ref errorMessage, ref mistakeOccured);
         }
         else if(data[i,3]?.ToString() == "dtsf:TPozycjaInformacjiDodatkowej" ||
           data[i,3]?.ToString() == "dtsf:TPozycjaInformacjiDodatkowej2")
@@ -34,12 +34,12 @@ namespace eSprawozdania.Xml.Writers
           writer.WriteStartElement(data[i,2].ToString(),DefinicjeTypySprawozdaniaFinansowe);
           writer.WriteStartElement("Kwota",DefinicjeTypySprawozdaniaFinansowe);
           writer.WriteStartElement("RB",DefinicjeTypySprawozdaniaFinansowe);
-          rozlRoznKwoty(writer, excelWorkSheet, data, errorData, "RB",i,6, ref mistakeOccured);
+          rozlRoznKwoty(writer, excelWorkSheet, data, errorTable, "RB",i,6, ref mistakeOccured);
           writer.WriteEndElement();
           if (wystepujaWartosci(data, i, 7))
           {
             writer.WriteStartElement("RP",DefinicjeTypySprawozdaniaFinansowe);
-            rozlRoznKwoty(writer, excelWorkSheet, data, errorData, "RP",i ,7, ref mistakeOccured);
+            rozlRoznKwoty(writer, excelWorkSheet, data, errorTable, "RP",i ,7, ref mistakeOccured);
             writer.WriteEndElement();
           }
           writer.WriteEndElement();
@@ -48,7 +48,7 @@ namespace eSprawozdania.Xml.Writers
         }
       }
       writer.WriteEndElement();
-      excelWorkSheet.SetRangeValue("I3:I" + lastRow, errorData);
+      excelWorkSheet.SetRangeValue("I3:I" + lastRow, errorTable);
       excelWorkSheet.RangeWrape("I3:I" + lastRow, false);
       CloseWorkSheet(excelWorkSheet); 
       if (mistakeOccured) bladDanych = true;
@@ -56,7 +56,7 @@ namespace eSprawozdania.Xml.Writers
       worksheetError(mistakeOccured, nazwaArkusza,ref globalErrorMessage);
     }
     
-    private void rozlRoznKwoty(XmlWriter writer, ExcelWorksheet excelWorkSheet, object[,] data, object[,] data2, string rok, int row, int col, ref bool bladDanych)
+    private void rozlRoznKwoty(XmlWriter writer, ExcelWorksheet excelWorkSheet, object[,] data, object[,] errorTable, string rok, int row, int col, ref bool bladDanych)
     {
       var nazwaPola = "";
       if(rok == "RB")
@@ -68,16 +68,16 @@ namespace eSprawozdania.Xml.Writers
         nazwaPola = "Rok poprzedni (Wartość łączna)";
       }
       writer.WriteElementString("KwotaA", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(data[row, col], nazwaPola, true,jednostkaSprawozdania, ref errorMessage));
-      setError(excelWorkSheet,data2,row ,ref errorMessage, ref bladDanych);
+      setError(excelWorkSheet,errorTable,row ,ref errorMessage, ref bladDanych);
       writer.WriteElementString("KwotaB", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(data[row + 1, col], false,jednostkaSprawozdania, ref errorMessage),true);
-      setError(excelWorkSheet,data2,row+1 ,ref errorMessage, ref bladDanych);
+      setError(excelWorkSheet,errorTable,row+1 ,ref errorMessage, ref bladDanych);
       writer.WriteElementString("KwotaC", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(data[row + 2, col], false,jednostkaSprawozdania, ref errorMessage),true);
-      setError(excelWorkSheet,data2,row+2 ,ref errorMessage, ref bladDanych);
+      setError(excelWorkSheet,errorTable,row+2 ,ref errorMessage, ref bladDanych);
     }
 
-    private void setError(ExcelWorksheet excelWorkSheet,object[,] data2, int i, ref string errorMessage, ref bool bladDanych)
+    private void setError(ExcelWorksheet excelWorkSheet,object[,] errorTable, int i, ref string errorMessage, ref bool bladDanych)
     {
-      SetErrorColumn(excelWorkSheet,data2,i,errorMessage);
+      SetErrorColumn(excelWorkSheet,errorTable,i,errorMessage);
       if (errorMessage != "") bladDanych = true;
       errorMessage = "";
     }

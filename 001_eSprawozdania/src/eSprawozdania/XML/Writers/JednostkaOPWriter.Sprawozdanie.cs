@@ -60,7 +60,7 @@ namespace eSprawozdania.Xml.Writers
             excelWorkSheet.Protection.IsProtected = false;
             int end = getLastRowId(excelWorkSheet);
             var data = excelWorkSheet.GetRange($"A2:H{end}") as object[,];
-            object[,] data2 = new object[data.GetLength(0) - 1, 1];
+            object[,] errorTable = new object[data.GetLength(0) - 1, 1];
             string przestrzenNazw;
             if (zgodnoscZalacznik == "zal6")
             {
@@ -70,12 +70,12 @@ namespace eSprawozdania.Xml.Writers
             {
                 przestrzenNazw = JednostkaInnaStruktury;
             }
-            getData(writer, excelWorkSheet, 1, data, data2, przestrzenNazw, ref localBladDanych);
+            getData(writer, excelWorkSheet, 1, data, errorTable, przestrzenNazw, ref localBladDanych);
             if (localBladDanych)
             {
                 bladDanych = true;
             }
-            excelWorkSheet.SetRangeValue($"I3:I{end}", data2);
+            excelWorkSheet.SetRangeValue($"I3:I{end}", errorTable);
             excelWorkSheet.RangeWrape($"I3:I{end}");
             CloseWorkSheet(excelWorkSheet);
             worksheetError(localBladDanych, nazwaArkusza, ref globalErrorMessage);
@@ -88,7 +88,7 @@ namespace eSprawozdania.Xml.Writers
             excelWorkSheet.Protection.IsProtected = false;
             int end = getLastRowId(excelWorkSheet);
             var data = excelWorkSheet.GetRange($"A3:H{end}") as object[,];
-            object[,] data2 = new object[data.GetLength(0) - 1, 1];
+            object[,] errorTable = new object[data.GetLength(0) - 1, 1];
             string przestrzenNazw;
             if (zgodnoscZalacznik == "zal6")
             {
@@ -102,7 +102,7 @@ namespace eSprawozdania.Xml.Writers
                 writer.WriteStartElement(data[0, 2].ToString(), przestrzenNazw);
             }
 
-            getData(writer, excelWorkSheet, 1, data, data2, przestrzenNazw, ref localBladDanych);
+            getData(writer, excelWorkSheet, 1, data, errorTable, przestrzenNazw, ref localBladDanych);
             if (zgodnoscZalacznik != "zal6")
             {
                 writer.WriteEndElement();
@@ -112,7 +112,7 @@ namespace eSprawozdania.Xml.Writers
                 bladDanych = true;
             }
             writer.WriteEndElement();
-            excelWorkSheet.SetRangeValue($"I4:I{end}", data2);
+            excelWorkSheet.SetRangeValue($"I4:I{end}", errorTable);
             excelWorkSheet.RangeWrape($"I4:I{end}");
             CloseWorkSheet(excelWorkSheet);
             worksheetError(localBladDanych, "RZiS", ref globalErrorMessage);
@@ -131,16 +131,16 @@ namespace eSprawozdania.Xml.Writers
             }
             int end = getLastRowId(excelWorkSheet);
             var data = excelWorkSheet.GetRange($"A2:H{end}") as object[,];
-            object[,] data2 = new object[data.GetLength(0) - 1, 1];
+            object[,] errorTable = new object[data.GetLength(0) - 1, 1];
 
             writer.WriteStartElement(data[0, 2].ToString());
-            getData(writer, excelWorkSheet, 1, data, data2, JednostkaInnaStruktury, ref localBladDanych);
+            getData(writer, excelWorkSheet, 1, data, errorTable, JednostkaInnaStruktury, ref localBladDanych);
             if (localBladDanych)
             {
                 bladDanych = true;
             }
             writer.WriteEndElement();
-            excelWorkSheet.SetRangeValue($"I3:I{end}", data2);
+            excelWorkSheet.SetRangeValue($"I3:I{end}", errorTable);
             excelWorkSheet.RangeWrape($"I3:I{end}");
             CloseWorkSheet(excelWorkSheet);
             worksheetError(localBladDanych, nazwaArkusza, ref globalErrorMessage);
@@ -158,24 +158,24 @@ namespace eSprawozdania.Xml.Writers
             }
             int end = getLastRowId(excelWorkSheet);
             var data = excelWorkSheet.GetRange($"A2:H{end}") as object[,];
-            object[,] data2 = new object[data.GetLength(0) - 1, 1];
+            object[,] errorTable = new object[data.GetLength(0) - 1, 1];
 
             writer.WriteStartElement(data[0, 2].ToString());
             writer.WriteStartElement(data[1, 2].ToString(), JednostkaInnaStruktury);
-            getData(writer, excelWorkSheet, 2, data, data2, JednostkaInnaStruktury, ref localBladDanych);
+            getData(writer, excelWorkSheet, 2, data, errorTable, JednostkaInnaStruktury, ref localBladDanych);
             if (localBladDanych)
             {
                 bladDanych = true;
             }
             writer.WriteEndElement();
             writer.WriteEndElement();
-            excelWorkSheet.SetRangeValue($"I3:I{end}", data2);
+            excelWorkSheet.SetRangeValue($"I3:I{end}", errorTable);
             excelWorkSheet.RangeWrape($"I3:I{end}");
             CloseWorkSheet(excelWorkSheet);
             worksheetError(localBladDanych, nazwaArkusza, ref globalErrorMessage);
         }
 
-        public void getData(XmlWriter writer, ExcelWorksheet excelWorkSheet, int k, object[,] data, object[,] data2, string przestrzenNazw, ref bool bladDanych)
+        public void getData(XmlWriter writer, ExcelWorksheet excelWorkSheet, int k, object[,] data, object[,] errorTable, string przestrzenNazw, ref bool bladDanych)
         {
             string iloscZakonczen = "";
             for (int i = k; i < data.GetLength(0); i++)
@@ -240,7 +240,7 @@ namespace eSprawozdania.Xml.Writers
                         }
                     }
                 }
-                SetErrorColumn(excelWorkSheet, data2, i, locErrorMessage);
+                SetErrorColumn(excelWorkSheet, errorTable, i, locErrorMessage);
                 if (locErrorMessage != "")
                 {
                     bladDanych = true;

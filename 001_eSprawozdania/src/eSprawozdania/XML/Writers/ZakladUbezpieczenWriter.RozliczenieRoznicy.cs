@@ -18,7 +18,7 @@ namespace eSprawozdania.Xml.Writers
 
             var lastRowId = getLastRowId(excelWorkSheet);
             var data = excelWorkSheet.GetRange("A2:H" + lastRowId) as object[,];
-            var data2 = new object[data.GetLength(0) - 1, 1];
+            var errorTable = new object[data.GetLength(0) - 1, 1];
 
             if (czyArkuszWypelniony(excelWorkSheet, 3, "G", "H"))
             {
@@ -33,7 +33,7 @@ namespace eSprawozdania.Xml.Writers
                         writer.WriteElementString("RP", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(data[i, 7], false, jednostkaSprawozdania, ref errorMessage), true);
                         writer.WriteEndElement();
 
-                        setError(excelWorkSheet, data2, i, ref errorMessage, ref bladDanych);
+                        setError(excelWorkSheet, errorTable, i, ref errorMessage, ref bladDanych);
                     }
 
                     if (data[i, 3]?.ToString() == "dtsf:TPozycjaInformacjiDodatkowej" ||
@@ -46,11 +46,11 @@ namespace eSprawozdania.Xml.Writers
                         writer.WriteStartElement("RB", DefinicjeTypySprawozdaniaFinansowe);
 
                         writer.WriteElementString("KwotaA", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(data[i, 6], "Rok bieżący (Wartość łączna)", true, jednostkaSprawozdania, ref errorMessage));
-                        setError(excelWorkSheet, data2, i, ref errorMessage, ref bladDanych);
+                        setError(excelWorkSheet, errorTable, i, ref errorMessage, ref bladDanych);
                         writer.WriteElementString("KwotaB", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(data[i + 1, 6], false, jednostkaSprawozdania, ref errorMessage), true);
-                        setError(excelWorkSheet, data2, i + 1, ref errorMessage, ref bladDanych);
+                        setError(excelWorkSheet, errorTable, i + 1, ref errorMessage, ref bladDanych);
                         writer.WriteElementString("KwotaC", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(data[i + 2, 6], false, jednostkaSprawozdania, ref errorMessage), true);
-                        setError(excelWorkSheet, data2, i + 2, ref errorMessage, ref bladDanych);
+                        setError(excelWorkSheet, errorTable, i + 2, ref errorMessage, ref bladDanych);
                         writer.WriteEndElement();
 
                         if (wystepujaWartosci(data, i, 7))
@@ -58,11 +58,11 @@ namespace eSprawozdania.Xml.Writers
                             writer.WriteStartElement("RP", DefinicjeTypySprawozdaniaFinansowe);
 
                             writer.WriteElementString("KwotaA", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(data[i, 7], "Rok poprzedni (Wartość łączna)", true, jednostkaSprawozdania, ref errorMessage), true);
-                            setError(excelWorkSheet, data2, i, ref errorMessage, ref bladDanych);
+                            setError(excelWorkSheet, errorTable, i, ref errorMessage, ref bladDanych);
                             writer.WriteElementString("KwotaB", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(data[i + 1, 7], "Rok poprzedni", false, jednostkaSprawozdania, ref errorMessage), true);
-                            setError(excelWorkSheet, data2, i + 1, ref errorMessage, ref bladDanych);
+                            setError(excelWorkSheet, errorTable, i + 1, ref errorMessage, ref bladDanych);
                             writer.WriteElementString("KwotaC", DefinicjeTypySprawozdaniaFinansowe, JpkKwota.ToString(data[i + 2, 7], "Rok poprzedni", false, jednostkaSprawozdania, ref errorMessage), true);
-                            setError(excelWorkSheet, data2, i + 2, ref errorMessage, ref bladDanych);
+                            setError(excelWorkSheet, errorTable, i + 2, ref errorMessage, ref bladDanych);
 
                             writer.WriteEndElement();
                         }
@@ -76,15 +76,15 @@ namespace eSprawozdania.Xml.Writers
                 writer.WriteEndElement();
             }
 
-            excelWorkSheet.SetRangeValue("I3:I" + lastRowId, data2);
+            excelWorkSheet.SetRangeValue("I3:I" + lastRowId, errorTable);
 
             excelWorkSheet.RangeWrape("I3:I" + lastRowId, false);
             CloseWorkSheet(excelWorkSheet);
         }
 
-        private void setError(ExcelWorksheet excelWorkSheet, object[,] data2, int i, ref string errorMessage, ref bool bladDanych)
+        private void setError(ExcelWorksheet excelWorkSheet, object[,] errorTable, int i, ref string errorMessage, ref bool bladDanych)
         {
-            SetErrorColumn(excelWorkSheet, data2, i, errorMessage);
+            SetErrorColumn(excelWorkSheet, errorTable, i, errorMessage);
             if (errorMessage != "")
             {
                 bladDanych = true;

@@ -39,9 +39,9 @@ namespace eSprawozdania.Xml.Writers
             excelWorkSheet.Protection.IsProtected = false;
             var lastRowId = getLastRowId(excelWorkSheet);
             var data = excelWorkSheet.GetRange("A2:H" + lastRowId) as object[,];
-            object[,] errorColumn = new object[(data.GetLength(0)) - 1, 1];
-            getData(writer, excelWorkSheet, 1, data, errorColumn, ref bladDanych);
-            excelWorkSheet.SetRangeValue($"I3:I{lastRowId}", errorColumn);
+            object[,] errorTable = new object[(data.GetLength(0)) - 1, 1];
+            getData(writer, excelWorkSheet, 1, data, errorTable, ref bladDanych);
+            excelWorkSheet.SetRangeValue($"I3:I{lastRowId}", errorTable);
             excelWorkSheet.RangeWrape($"I3:I{lastRowId}", false);
             CloseWorkSheet(excelWorkSheet);
         }
@@ -52,11 +52,11 @@ namespace eSprawozdania.Xml.Writers
             excelWorkSheet.Protection.IsProtected = false;
             var lastRowId = getLastRowId(excelWorkSheet);
             var data = excelWorkSheet.GetRange("A2:H" + lastRowId) as object[,];
-            object[,] errorColumn = new object[(data.GetLength(0)) - 1, 1];
+            object[,] errorTable = new object[(data.GetLength(0)) - 1, 1];
             writer.WriteStartElement("PozabilansoweZakladUbezpieczen");
 
-            getData(writer, excelWorkSheet, 1, data, errorColumn, ref bladDanych);
-            excelWorkSheet.SetRangeValue($"I3:I{lastRowId}", errorColumn);
+            getData(writer, excelWorkSheet, 1, data, errorTable, ref bladDanych);
+            excelWorkSheet.SetRangeValue($"I3:I{lastRowId}", errorTable);
             excelWorkSheet.RangeWrape($"I3:I{lastRowId}", false);
             CloseWorkSheet(excelWorkSheet);
 
@@ -69,18 +69,18 @@ namespace eSprawozdania.Xml.Writers
             excelWorkSheet.Protection.IsProtected = false;
             var lastRowId = getLastRowId(excelWorkSheet);
             var data = excelWorkSheet.GetRange("A3:H" + lastRowId) as object[,];
-            object[,] errorColumn = new object[(data.GetLength(0)) - 1, 1];
+            object[,] errorTable = new object[(data.GetLength(0)) - 1, 1];
 
             if (czyNazwaGrupy(excelWorkSheet, 4, "F") || czyArkuszWypelniony(excelWorkSheet, 7, "F", "G"))
             {
                 {
                     writer.WriteStartElement($"{data[0, 2].ToString()}");
-                    getData(writer, excelWorkSheet, 1, data, errorColumn, ref bladDanych);
+                    getData(writer, excelWorkSheet, 1, data, errorTable, ref bladDanych);
                     writer.WriteEndElement();
                 }
             }
 
-            excelWorkSheet.SetRangeValue($"I4:I{lastRowId}", errorColumn);
+            excelWorkSheet.SetRangeValue($"I4:I{lastRowId}", errorTable);
             excelWorkSheet.RangeWrape($"I4:I{lastRowId}", false);
             CloseWorkSheet(excelWorkSheet);
         }
@@ -99,12 +99,12 @@ namespace eSprawozdania.Xml.Writers
             excelWorkSheet.Protection.IsProtected = false;
             var lastRowId = getLastRowId(excelWorkSheet);
             var data = excelWorkSheet.GetRange("A2:H" + lastRowId) as object[,];
-            object[,] errorColumn = new object[(data.GetLength(0)) - 1, 1];
+            object[,] errorTable = new object[(data.GetLength(0)) - 1, 1];
             writer.WriteStartElement($"{data[0, 2].ToString()}");
 
-            getData(writer, excelWorkSheet, 1, data, errorColumn, ref bladDanych);
+            getData(writer, excelWorkSheet, 1, data, errorTable, ref bladDanych);
             writer.WriteEndElement();
-            excelWorkSheet.SetRangeValue($"I3:I{lastRowId}", errorColumn);
+            excelWorkSheet.SetRangeValue($"I3:I{lastRowId}", errorTable);
             excelWorkSheet.RangeWrape($"I3:I{lastRowId}", false);
             CloseWorkSheet(excelWorkSheet);
         }
@@ -115,13 +115,13 @@ namespace eSprawozdania.Xml.Writers
             excelWorkSheet.Protection.IsProtected = false;
             var lastRowId = getLastRowId(excelWorkSheet);
             var data = excelWorkSheet.GetRange("A2:H" + lastRowId) as object[,];
-            object[,] errorColumn = new object[(data.GetLength(0)) - 1, 1];
+            object[,] errorTable = new object[(data.GetLength(0)) - 1, 1];
 
             writer.WriteStartElement(data[0, 2].ToString());
 
-            getData(writer, excelWorkSheet, 1, data, errorColumn, ref bladDanych);
+            getData(writer, excelWorkSheet, 1, data, errorTable, ref bladDanych);
             writer.WriteEndElement();
-            excelWorkSheet.SetRangeValue($"I3:I{lastRowId}", errorColumn);
+            excelWorkSheet.SetRangeValue($"I3:I{lastRowId}", errorTable);
             excelWorkSheet.RangeWrape($"I3:I{lastRowId}", false);
             CloseWorkSheet(excelWorkSheet);
         }
@@ -132,19 +132,19 @@ namespace eSprawozdania.Xml.Writers
             excelWorkSheet.Protection.IsProtected = false;
             var lastRowId = getLastRowId(excelWorkSheet);
             var data = excelWorkSheet.GetRange("A2:H" + lastRowId) as object[,];
-            object[,] errorColumn = new object[(data.GetLength(0)) - 1, 1];
+            object[,] errorTable = new object[(data.GetLength(0)) - 1, 1];
 
             writer.WriteStartElement(data[0, 2].ToString());
 
-            getData(writer, excelWorkSheet, 1, data, errorColumn, ref bladDanych);
+            getData(writer, excelWorkSheet, 1, data, errorTable, ref bladDanych);
             writer.WriteEndElement();
-            excelWorkSheet.SetRangeValue($"I3:I{lastRowId}", errorColumn);
+            excelWorkSheet.SetRangeValue($"I3:I{lastRowId}", errorTable);
             excelWorkSheet.RangeWrape($"I3:I{lastRowId}", false);
             CloseWorkSheet(excelWorkSheet);
         }
 
         public void getData(XmlWriter writer, OfficeOpenXml.ExcelWorksheet excelWorkSheet, int k, object[,] data,
-            object[,] data2, ref bool bladDanych)
+            object[,] errorTable, ref bool bladDanych)
         {
             string value = "";
             for (int i = k; i < data.GetLength(0); i++)
@@ -235,7 +235,7 @@ namespace eSprawozdania.Xml.Writers
                     }
                 }
 
-                SetErrorColumn(excelWorkSheet, data2, i, errorMessage);
+                SetErrorColumn(excelWorkSheet, errorTable, i, errorMessage);
 
                 if (errorMessage != "")
                 {
