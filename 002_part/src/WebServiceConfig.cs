@@ -21,17 +21,19 @@ namespace CrashHandler {
                     // get info from registry
                     string keyPath = @"SOFTWARE\Microsoft\Windows NT\CurrentVersion";
                     string keyName = "ProductName";
-                    RegistryKey key = Registry.LocalMachine.OpenSubKey(keyPath);
-                    platform = key == null ? "Unknown" : (string)key.GetValue(keyName);
+                    using (RegistryKey key = Registry.LocalMachine.OpenSubKey(keyPath)) {
+                        platform = key == null ? "Unknown" : (string)key.GetValue(keyName);
+                    }
                 }
                 catch (Exception e) {
                     // get info from WMI (which is much slower)
-                    var searcher = new ManagementObjectSearcher("SELECT * FROM Win32_OperatingSystem");
-
-                    object caption =
-                        (from os in searcher.Get().OfType<ManagementObject>()
-                         select os.GetPropertyValue("Caption")).FirstOrDefault();
-                    platform = caption == null ? "Unknown" : caption.ToString();
+                    using (var searcher = new ManagementObjectSearcher("SELECT * FROM Win32_OperatingSystem"))
+                    using (var results = searcher.Get()) {
+                        object caption =
+                            (from os in results.OfType<ManagementObject>()
+                             select os.GetPropertyValue("Caption")).FirstOrDefault();
+                        platform = caption == null ? "Unknown" : caption.ToString();
+                    }
                 }
                 return platform;
             }
