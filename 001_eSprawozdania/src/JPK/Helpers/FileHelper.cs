@@ -46,9 +46,14 @@ namespace JPK.Helpers
                 relativeToDir = actualDir;
             System.IO.Directory.SetCurrentDirectory(relativeToDir);
 
-            string result = Convert.ToBase64String(System.IO.File.ReadAllBytes(path));
-            System.IO.Directory.SetCurrentDirectory(actualDir);
-            return result;
+            try
+            {
+                return Convert.ToBase64String(System.IO.File.ReadAllBytes(path));
+            }
+            finally
+            {
+                System.IO.Directory.SetCurrentDirectory(actualDir);
+            }
         }
     }
 }

@@ -338,18 +338,21 @@ namespace eSprawozdania.Xml.Writers
                 catch (DirectoryNotFoundException)
                 {
                     writer.WriteEndElement();
+                    errorMessage = "";
                     workSheet.SetRangeValue(string.Format("E{0}", i), "Katalog nie istnieje.");
                     bladDanych = true;
                 }
                 catch (FileNotFoundException)
                 {
                     writer.WriteEndElement();
+                    errorMessage = "";
                     workSheet.SetRangeValue(string.Format("E{0}", i), "Plik nie istnieje.");
                     bladDanych = true;
                 }
                 catch (Exception)
                 {
                     writer.WriteEndElement();
+                    errorMessage = "";
                     workSheet.SetRangeValue(string.Format("E{0}", i), "Błąd podczas odczytywania pliku, sprawdź czy plik nie jest używany przez inny program oraz czy masz dostęp do jego odczytu i modyfikacji.");
                     bladDanych = true;
                 }

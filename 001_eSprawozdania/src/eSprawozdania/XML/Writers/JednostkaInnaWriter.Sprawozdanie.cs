@@ -303,16 +303,19 @@ namespace eSprawozdania.Xml.Writers
 				} catch (DirectoryNotFoundException)
 				{
 					writer.WriteEndElement();
+					errorMessage = "";
 					excelWorkSheet.SetRangeValue(string.Format("E{0}", i), "Katalog nie istnieje.");
 					bladZalacznikow = true;
 				} catch (FileNotFoundException)
                 {
 					writer.WriteEndElement();
+					errorMessage = "";
 					excelWorkSheet.SetRangeValue(string.Format("E{0}", i), "Plik nie istnieje.");
 					bladZalacznikow = true;
 				} catch (Exception)
 				{
 					writer.WriteEndElement();
+					errorMessage = "";
 					excelWorkSheet.SetRangeValue(string.Format("E{0}", i), "Błąd podczas odczytywania pliku, sprawdź czy plik nie jest używany przez inny program oraz czy masz dostęp do jego odczytu i modyfikacji.");
 					bladZalacznikow = true;
 				}

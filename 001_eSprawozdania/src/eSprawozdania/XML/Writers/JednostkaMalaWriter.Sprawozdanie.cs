@@ -335,18 +335,21 @@ namespace eSprawozdania.Xml.Writers
                 catch (DirectoryNotFoundException)
                 {
                     writer.WriteEndElement();
+                    errorMessage = "";
                     excelWorkSheet.SetRangeValue($"E{i}", "Katalog nie istnieje.");
                     bladDanych = true;
                 }
                 catch (FileNotFoundException)
                 {
                     writer.WriteEndElement();
+                    errorMessage = "";
                     excelWorkSheet.SetRangeValue($"E{i}", "Plik nie istnieje.");
                     bladDanych = true;
                 }
                 catch (Exception)
                 {
                     writer.WriteEndElement();
+                    errorMessage = "";
                     excelWorkSheet.SetRangeValue($"E{i}", "Błąd podczas odczytywania pliku, sprawdź czy plik nie jest używany przez inny program oraz czy masz dostęp do jego odczytu i modyfikacji.");
                     bladDanych = true;
                 }

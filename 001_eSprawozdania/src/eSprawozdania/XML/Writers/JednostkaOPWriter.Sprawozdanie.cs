@@ -335,16 +335,19 @@ namespace eSprawozdania.Xml.Writers
                 } catch (DirectoryNotFoundException)
                 {
                     writer.WriteEndElement();
+                    errorMessage = "";
                     excelWorkSheet.SetRangeValue($"E{i}", "Katalog nie istnieje.");
                     localBladDanych = true;
                 } catch (FileNotFoundException)
                 {
                     writer.WriteEndElement();
+                    errorMessage = "";
                     excelWorkSheet.SetRangeValue($"E{i}", "Plik nie istnieje.");
                     localBladDanych = true;
                 } catch (Exception)
                 {
                     writer.WriteEndElement();
+                    errorMessage = "";
                     excelWorkSheet.SetRangeValue($"E{i}", "Błąd podczas odczytywania pliku, sprawdź czy plik nie jest używany przez inny program oraz czy masz dostęp do jego odczytu i modyfikacji.");
                     localBladDanych = true;
                 }
