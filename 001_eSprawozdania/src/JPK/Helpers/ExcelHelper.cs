@@ -138,7 +138,7 @@ namespace JPK.Helpers
 
         internal void Dispose()
         {
-
+            excelPackage?.Dispose();
         }
     }
 }

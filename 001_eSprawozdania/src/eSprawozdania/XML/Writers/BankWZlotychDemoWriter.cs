@@ -363,20 +363,22 @@ namespace eSprawozdania.Xml.Writers
 
         private void saveErrorMessage(string filePath, string error)
         {
-            ExcelPackage excelPackage = new ExcelPackage(new FileInfo(filePath));
-            ExcelWorkbook excelWorkBook = excelPackage.Workbook;
-            ExcelHelper excelHelper = new ExcelHelper();
-            ExcelWorksheet workSheet = excelHelper.getWorkSheet(excelWorkBook, 1, "Wprowadzenie");
-            workSheet.Protection.IsProtected = false;
-            workSheet.Cells[22, 2].Value = error;
-            workSheet.Cells[22, 2].Style.WrapText = true;
-
-            foreach (ExcelWorksheet ws in excelWorkBook.Worksheets)
+            using (ExcelPackage excelPackage = new ExcelPackage(new FileInfo(filePath)))
             {
-                CloseWorkSheet(ws);
-            }
+                ExcelWorkbook excelWorkBook = excelPackage.Workbook;
+                ExcelHelper excelHelper = new ExcelHelper();
+                ExcelWorksheet workSheet = excelHelper.getWorkSheet(excelWorkBook, 1, "Wprowadzenie");
+                workSheet.Protection.IsProtected = false;
+                workSheet.Cells[22, 2].Value = error;
+                workSheet.Cells[22, 2].Style.WrapText = true;
 
-            excelPackage.Save();
+                foreach (ExcelWorksheet ws in excelWorkBook.Worksheets)
+                {
+                    CloseWorkSheet(ws);
+                }
+
+                excelPackage.Save();
+            }
         }
     }
 }

@@ -219,19 +219,21 @@ namespace eSprawozdania.Xml.Writers
         private void saveErrorMessage(string filePath, string error)
         {
 
-            ExcelPackage excel = new ExcelPackage(new FileInfo(filePath));
-            ExcelWorkbook excelWorkBook = excel.Workbook;
-            ExcelHelper excelHelper = new ExcelHelper();
-            ExcelWorksheet excelWorkSheet = excelHelper.getWorkSheet(excelWorkBook, 1, "Wprowadzenie");
-            excelWorkSheet.Protection.IsProtected = false;
-
-            excelWorkSheet.Cells[22, 5].Value = error;
-            excelWorkSheet.Cells[22, 5].Style.WrapText = true;
-            foreach (ExcelWorksheet worksheet in excelWorkBook.Worksheets)
+            using (ExcelPackage excel = new ExcelPackage(new FileInfo(filePath)))
             {
-                CloseWorkSheet(worksheet);
+                ExcelWorkbook excelWorkBook = excel.Workbook;
+                ExcelHelper excelHelper = new ExcelHelper();
+                ExcelWorksheet excelWorkSheet = excelHelper.getWorkSheet(excelWorkBook, 1, "Wprowadzenie");
+                excelWorkSheet.Protection.IsProtected = false;
+
+                excelWorkSheet.Cells[22, 5].Value = error;
+                excelWorkSheet.Cells[22, 5].Style.WrapText = true;
+                foreach (ExcelWorksheet worksheet in excelWorkBook.Worksheets)
+                {
+                    CloseWorkSheet(worksheet);
+                }
+                excel.Save();
             }
-            excel.Save();
         }
     }
 }

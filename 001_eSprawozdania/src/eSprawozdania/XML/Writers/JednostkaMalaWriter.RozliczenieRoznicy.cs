@@ -115,20 +115,22 @@ namespace eSprawozdania.Xml.Writers
 
         private void saveErrorMessage(string filePath, string error)
         {
-            ExcelPackage package = new ExcelPackage(new FileInfo(filePath));
-            ExcelWorkbook workbook = package.Workbook;
-            ExcelHelper helper = new ExcelHelper();
-            ExcelWorksheet workSheetWprowadzenie = helper.getWorkSheet(workbook, 1, "Wprowadzenie");
-            workSheetWprowadzenie.Protection.IsProtected = false;
-            workSheetWprowadzenie.Cells[24, 5].Value = error;
-            workSheetWprowadzenie.Cells[24, 5].Style.WrapText = true;
-            foreach (ExcelWorksheet worksheet in workbook.Worksheets)
+            using (ExcelPackage package = new ExcelPackage(new FileInfo(filePath)))
             {
-                // zamykam wszystkie arkusze
-                this.CloseWorkSheet(worksheet);
-            }
+                ExcelWorkbook workbook = package.Workbook;
+                ExcelHelper helper = new ExcelHelper();
+                ExcelWorksheet workSheetWprowadzenie = helper.getWorkSheet(workbook, 1, "Wprowadzenie");
+                workSheetWprowadzenie.Protection.IsProtected = false;
+                workSheetWprowadzenie.Cells[24, 5].Value = error;
+                workSheetWprowadzenie.Cells[24, 5].Style.WrapText = true;
+                foreach (ExcelWorksheet worksheet in workbook.Worksheets)
+                {
+                    // zamykam wszystkie arkusze
+                    this.CloseWorkSheet(worksheet);
+                }
 
-            package.Save();
+                package.Save();
+            }
 
         }
 

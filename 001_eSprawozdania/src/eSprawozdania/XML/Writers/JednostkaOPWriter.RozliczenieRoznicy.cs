@@ -101,19 +101,21 @@ namespace eSprawozdania.Xml.Writers
 
     private void saveErrorMessage(string filePath, string error)
     {
-      ExcelPackage excelPackage = new ExcelPackage(new FileInfo(filePath));
-      ExcelWorkbook wb = excelPackage.Workbook;
-      var excelHelper = new ExcelHelper();
-      ExcelWorksheet ws;
-      ws = excelHelper.getWorkSheet(wb, 1, "Wprowadzenie");
-      ws.Protection.IsProtected = false;
-      ws.Cells[18, 5].Value = error;
-      ws.Cells[18, 5].Style.WrapText = true;
-      foreach (ExcelWorksheet worksheet in wb.Worksheets)
-      { 
-        CloseWorkSheet(worksheet);
+      using (ExcelPackage excelPackage = new ExcelPackage(new FileInfo(filePath)))
+      {
+        ExcelWorkbook wb = excelPackage.Workbook;
+        var excelHelper = new ExcelHelper();
+        ExcelWorksheet ws;
+        ws = excelHelper.getWorkSheet(wb, 1, "Wprowadzenie");
+        ws.Protection.IsProtected = false;
+        ws.Cells[18, 5].Value = error;
+        ws.Cells[18, 5].Style.WrapText = true;
+        foreach (ExcelWorksheet worksheet in wb.Worksheets)
+        { 
+          CloseWorkSheet(worksheet);
+        }
+        excelPackage.Save();
       }
-      excelPackage.Save();
     }
 
   }

@@ -116,22 +116,24 @@ namespace eSprawozdania.Xml.Writers
 
         private void saveErrorMessage(string filePath, string error)
         {
-            var excelPackage = new ExcelPackage(new System.IO.FileInfo(filePath));
-            var excelWorkBook = excelPackage.Workbook;
-            var excelHelper = new ExcelHelper();
-
-            var wprowadzenie = excelHelper.getWorkSheet(excelWorkBook, 1, "Wprowadzenie");
-            wprowadzenie.Protection.IsProtected = false;
-            wprowadzenie.Cells[4, 2].Value = error;
-            wprowadzenie.Cells[4, 2].Style.WrapText = true;
-
-            //zamkniecie arkuszy
-            foreach (var workSheet in excelWorkBook.Worksheets)
+            using (var excelPackage = new ExcelPackage(new System.IO.FileInfo(filePath)))
             {
-                CloseWorkSheet(workSheet);
-            }
+                var excelWorkBook = excelPackage.Workbook;
+                var excelHelper = new ExcelHelper();
 
-            excelPackage.Save();
+                var wprowadzenie = excelHelper.getWorkSheet(excelWorkBook, 1, "Wprowadzenie");
+                wprowadzenie.Protection.IsProtected = false;
+                wprowadzenie.Cells[4, 2].Value = error;
+                wprowadzenie.Cells[4, 2].Style.WrapText = true;
+
+                //zamkniecie arkuszy
+                foreach (var workSheet in excelWorkBook.Worksheets)
+                {
+                    CloseWorkSheet(workSheet);
+                }
+
+                excelPackage.Save();
+            }
         }
     }
 }
