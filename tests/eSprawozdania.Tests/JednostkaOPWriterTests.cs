@@ -36,11 +36,6 @@ namespace eSprawozdania.Tests
             Kwoty(xlsx, "Aktywa", 3, 5);
             Kwoty(xlsx, "Pasywa", 3, 5);
             Kwoty(xlsx, "RZiS", 4, 6);
-            if (type == JpkType.JednostkaOPWTysiacach)
-            {
-                // TemplateCreator writes no entity data for JednostkaOPWTysiacach: the user types it in.
-                Fill(xlsx, "Wprowadzenie", "B8", "Fundacja Przykład", "B10", "1", "B12", "00-001", "B13", "Warszawa", "B14", "Warszawa", "B15", "Warszawa", "B16", "Warszawa", "B17", "mazowieckie", "B27", "0000123456");
-            }
             return xlsx;
         }
 
