@@ -63,7 +63,7 @@ namespace eSprawozdania.Xml.Validators
                     var box = MessageBox.Show("Plik Excel otwarty jest w trybie do odczytu.", "Błąd danych.", MessageBoxButton.OK);
                     if (box == MessageBoxResult.OK)
                     {
-                        isValid = true;
+                        isValid = false;
                     }
                 }
                 else
@@ -87,6 +87,7 @@ namespace eSprawozdania.Xml.Validators
             }
             finally
             {
+                reader.Close();
                 Dispose();
             }
 
