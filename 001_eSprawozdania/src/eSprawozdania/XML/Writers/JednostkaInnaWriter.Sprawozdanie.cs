@@ -75,6 +75,7 @@ namespace eSprawozdania.Xml.Writers
 
 			if (!czyArkuszWypelnIgnorZera(excelWorkSheet, rowStart, "F", "G"))
 			{
+				CloseWorkSheet(excelWorkSheet);
 				return;
 			}
 
@@ -138,6 +139,7 @@ namespace eSprawozdania.Xml.Writers
 
 			if (!czyArkuszWypelnIgnorZera(excelWorkSheet, rowStart, "F", "G"))
 			{
+				CloseWorkSheet(excelWorkSheet);
 				return;
 			}
 

@@ -83,7 +83,7 @@ namespace eSprawozdania.Xml.Writers
             excelWorkSheet.Protection.IsProtected = false;
 
             int startOfData = 3;
-            if (!czyArkuszWypelnIgnorZera(excelWorkSheet, startOfData, "F", "G")) return;
+            if (!czyArkuszWypelnIgnorZera(excelWorkSheet, startOfData, "F", "G")) { CloseWorkSheet(excelWorkSheet); return; }
 
             int lastRowId = getLastRowId(excelWorkSheet);
             object[,] data = (object[,])excelWorkSheet.GetRange($"A2:H{lastRowId}");
@@ -144,7 +144,7 @@ namespace eSprawozdania.Xml.Writers
             excelWorkSheet.Protection.IsProtected = false;
 
             int startOfData = 3;
-            if (!czyArkuszWypelnIgnorZera(excelWorkSheet, startOfData, "F", "G")) return; 
+            if (!czyArkuszWypelnIgnorZera(excelWorkSheet, startOfData, "F", "G")) { CloseWorkSheet(excelWorkSheet); return; }
 
             int lastRowId = getLastRowId(excelWorkSheet);
             object[,] data = (object[,])excelWorkSheet.GetRange($"A2:H{lastRowId}");
@@ -282,6 +282,7 @@ namespace eSprawozdania.Xml.Writers
             excelWorkSheet.Protection.IsProtected = false;
             int lastRowId = getLastRowId(excelWorkSheet);
             object[,] data = (object[,])excelWorkSheet.GetRange($"A2:H{lastRowId}");
+            CloseWorkSheet(excelWorkSheet);
 
             if (zgodnoscZalacznik == "zal5" && !czyArkuszWypelniony(excelWorkSheet, 3, "G", "H")) return false;
 

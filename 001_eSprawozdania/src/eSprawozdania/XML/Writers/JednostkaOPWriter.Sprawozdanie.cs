@@ -127,6 +127,7 @@ namespace eSprawozdania.Xml.Writers
             int firstRow = 3;
             if (!czyArkuszWypelniony(excelWorkSheet, firstRow, "F", "G"))
             {
+                CloseWorkSheet(excelWorkSheet);
                 return;
             }
             int end = getLastRowId(excelWorkSheet);
@@ -154,6 +155,7 @@ namespace eSprawozdania.Xml.Writers
             int firstRow = 3;
             if (!czyArkuszWypelniony(excelWorkSheet, firstRow, "F", "G"))
             {
+                CloseWorkSheet(excelWorkSheet);
                 return;
             }
             int end = getLastRowId(excelWorkSheet);
@@ -280,6 +282,7 @@ namespace eSprawozdania.Xml.Writers
             excelWorkSheet.Protection.IsProtected = false;
             int end = getLastRowId(excelWorkSheet);
             excelWorkSheet.GetRange($"A2:H{end}");
+            CloseWorkSheet(excelWorkSheet);
             if ((zgodnoscZalacznik == "zal6") && (!czyArkuszWypelniony(excelWorkSheet, 3, "G", "H")))
             {
                 return false;
