@@ -42,9 +42,9 @@ namespace eSprawozdania
 
             try
             {
-                MainWindow mainWindow = new MainWindow();
-                mainWindow.Show();
-                mainWindow.DataContext = new MainWindow();
+                mainView = new MainWindow();
+                mainView.Show();
+                mainView.DataContext = mainView;
             }
             catch (System.Exception ex)
             {
