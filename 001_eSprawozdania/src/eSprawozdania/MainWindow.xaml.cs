@@ -389,7 +389,7 @@ namespace eSprawozdania
                     return;
                 }
 
-                saveFileName = Path.GetFileNameWithoutExtension(path) + ".xlsx"; //poprawiony o wszelkie rozszerzenia
+                saveFileName = saveFileName + ".xlsx"; //poprawiony o wszelkie rozszerzenia
                 string saveFilePath = saveFileDir + "\\" + saveFileName;
 
 
@@ -469,7 +469,14 @@ namespace eSprawozdania
                     return;
             }
 
-            Process.Start(excelFilePath);
+            try
+            {
+                Process.Start(excelFilePath);
+            }
+            catch
+            {
+                MessageBox.Show("Nie można otworzyć pliku: " + excelFilePath, "Otwieranie pliku", MessageBoxButton.OK);
+            }
 
             new RecentFileList().AddFile(excelFilePath, sprawozdanie_comboBox.SelectedItem.ToString(), "xlsx");
             LoadRecentFiles();
